@@ -1,0 +1,13 @@
+namespace ELDALIA.CYTARIX.Batch.Library
+{
+    /// <summary>
+    /// Holds the modal styles the UI chooses between when showing a message or page.
+    /// </summary>
+    public class StaticTypes
+    {
+        public enum ModalType
+        {
+            IsError, IsInfo, IsSuccess, IsWarning, IsPage
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
+using ELDALIA.CYTARIX.Batch.Library;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace ELDALIA.CYTARIX.Batch.WindowService
+{
+    class Service
+    {
+        JobStatus jobStatus = new JobStatus();
+        CancellationTokenSource _cts = new CancellationTokenSource();
+
+        public void Start()
+        {
+            try
+            {
+                var files = JobExecution.GetAllJobFiles();
+                var po = new ParallelOptions();
+                // These options only carry the cancellation token into the jobs; the parallelism
+                // limit is not used in this file.
+                po.MaxDegreeOfParallelism = 20;
+                po.CancellationToken = _cts.Token;
+
+                var details = new List<JobStatusDetails>();
+                foreach (var item in files)
+                {
+                    // Every job is registered as not running before any watcher starts, because
+                    // JobStatus looks jobs up by ID.
+                    details.Add(new JobStatusDetails() { JobID = Convert.ToInt32(item.JobID), JobRunning = false });
+                }
+                jobStatus.JobStatusDetails = details;
+
+                foreach (var detail in files)
+                {
+                    // One watcher per job, filtered to the job's file name in its directory.
+                    var watcher = new FileSystemWatcher(Path.GetDirectoryName(detail.FilePath), detail.FileName);
+                    var j = new JobExecution();
+                    j.JobID = Convert.ToInt32(detail.JobID);
+                    j.Status = jobStatus;
+                    // Each event starts a fire-and-forget run; the shared token lets Stop signal
+                    // cancellation.
+                    watcher.Created += (s, e) => { j.JobFileCreatedAsync(e.FullPath, po.CancellationToken); };
+                    watcher.EnableRaisingEvents = true;
+                    Logger.Debug("File watch set on " + detail.FilePath + ".");
+                }
+            }
+            catch (Exception exp)
+            {
+                // An exception here is only logged, so the service still reports as started even
+                // if some watchers were never set.
+                Logger.Error("Exception in Start() method.", exp);
+
+            }
+        }
+
+        public void Stop()
+        {
+            // Signals cancellation, then waits about three seconds at most for running jobs; jobs
+            // still running after that are abandoned.
+            _cts.Cancel();
+            #region Wait for Jobs
+            int iteration = 0;
+            int jobsRunning = jobStatus.JobStatusDetails.Where(x => x.JobRunning == true).Count();
+
+            do
+            {
+                iteration++;
+                jobsRunning = jobStatus.JobStatusDetails.Where(x => x.JobRunning == true).Count();
+                Thread.Sleep(1000);
+            } while (jobsRunning > 0 && iteration < 3 );
+            #endregion Wait for Jobs
+
+            jobStatus = null;
+        }
+    }
+}
