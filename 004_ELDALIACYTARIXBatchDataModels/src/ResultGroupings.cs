@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace ELDALIA.CYTARIX.Batch.Data.Models
 {
-    public class ResultGroupings
+    namespace ResultGroupings
     {
         /// <summary>
         /// T must be a class with a public parameterless constructor.
