@@ -29,16 +29,14 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
             if (customAction != null)
             {
                 Logger.Debug("GetImportPlugin;Custom Action:" + customAction.ActionName + ";Node:" + nodeDef.XPath);
-                // The assembly must be loaded into the current AppDomain before the scan below, or
-                // the plugin's types would not appear in GetAssemblies.
-                Assembly.LoadFile(AppContext.BaseDirectory + "\\CustomActions\\" + customAction.DLLFileName);
+                // Only the plugin file just loaded is scanned: other loaded assemblies may hold
+                // types that cannot be loaded here (WPF types under Mono), which would throw.
+                var plugin = Assembly.LoadFile(AppContext.BaseDirectory + "\\CustomActions\\" + customAction.DLLFileName);
 
                 var interfaceType = typeof(ICustomActionImport);
-                // Every loaded assembly is scanned, so any class implementing the interface
-                // qualifies, not only those in the file just loaded; GetTypes throws if some
-                // assembly's types cannot be loaded.
-                var types = AppDomain.CurrentDomain.GetAssemblies()
-                        .SelectMany(a => a.GetTypes())
+                // Any class in the plugin that implements the interface qualifies; GetTypes throws
+                // if some of its types cannot be loaded.
+                var types = plugin.GetTypes()
                         .Where(p => interfaceType.IsAssignableFrom(p) && p.IsClass).ToArray();
                 foreach (var t in types)
                 {
@@ -84,11 +82,10 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
             if (customAction != null)
             {
                 Logger.Debug("GetExportPlugin;Custom Action:" + customAction.ActionName + ";Node:" + schemaDefinition.XPath);
-                Assembly.LoadFile(AppContext.BaseDirectory + "\\CustomActions\\" + customAction.DLLFileName);
+                var plugin = Assembly.LoadFile(AppContext.BaseDirectory + "\\CustomActions\\" + customAction.DLLFileName);
 
                 var interfaceType = typeof(ICustomActionExport);
-                var types = AppDomain.CurrentDomain.GetAssemblies()
-                                     .SelectMany(a => a.GetTypes())
+                var types = plugin.GetTypes()
                                      .Where(p => interfaceType.IsAssignableFrom(p) && p.IsClass).ToArray();
                 foreach (var t in types)
                 {

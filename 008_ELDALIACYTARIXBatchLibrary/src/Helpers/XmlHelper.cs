@@ -43,10 +43,10 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
             newTable.Columns.Add("SourceRowIndex");
             foreach (var col in jobExportMappings)
             {
-                // A mapping whose XPath is "~CarrierLabel" gets a column named LabelGuid instead
-                // of its own name, so the custom export action must write to LabelGuid.
+                // A mapping of the CarrierLabel custom action gets a column named LabelGuid instead
+                // of its own name, because that is the column the custom export action writes to.
                 var xpath = new CytarixXmlSchemaDefinition().GetItemByID(col.XmlSchemaDefinitionID.Value).XPath;
-                if (xpath == "~CarrierLabel")
+                if (xpath == "~ELDALIA.CYTARIX.Batch.CustomActions.CarrierLabel")
                     newTable.Columns.Add("LabelGuid");
                 else
                     newTable.Columns.Add(col.ColumnName);

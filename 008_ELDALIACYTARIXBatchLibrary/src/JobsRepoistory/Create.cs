@@ -41,14 +41,12 @@ namespace ELDALIA.CYTARIX.Batch.Library.JobsRepoistory
                 // every later insert in this method.
                 int jobId = Convert.ToInt32(sqliteConnection.ExecuteScalar(sql, parameters));
                 string sqlFiles = "INSERT INTO JobFiles (JobID,FileName,FilePath,FileTypeID,HasColumnHeaders,FileDelimitorID,OtherDelimitor,FileDelimitor,FileType) VALUES (@JobID,@FileName,@FilePath,@FileTypeID,@HasColumnHeaders,@FileDelimitorID,@OtherDelimitor,@FileDelimitor,@FileType)";
-                // FileName is the text after the last backslash: "C:\in\orders.txt" gives
-                // "orders.txt". A path without backslashes is stored whole as FileName, and a path
-                // ending in a backslash gives an empty FileName.
-                string[] filePath = source.FilePathLocation.Split('\\');
+                // FileName is the file name of the path on this platform: "C:\in\orders.txt" gives
+                // "orders.txt", and a path ending in a separator gives an empty FileName.
                 List<SQLiteParameter> fileParams = new List<SQLiteParameter>()
                 {
                     new SQLiteParameter() { ParameterName="@JobID", Value=jobId , DbType=System.Data.DbType.Int32 },
-                    new SQLiteParameter() { ParameterName="@FileName", Value=filePath.Last() , DbType=System.Data.DbType.String },
+                    new SQLiteParameter() { ParameterName="@FileName", Value=System.IO.Path.GetFileName(source.FilePathLocation) , DbType=System.Data.DbType.String },
                     new SQLiteParameter() { ParameterName="@FilePath", Value=source.FilePathLocation , DbType=System.Data.DbType.String },
                     new SQLiteParameter() { ParameterName="@FileTypeID", Value=source.FileTypeID , DbType=System.Data.DbType.Int32 },
                     new SQLiteParameter() { ParameterName="@HasColumnHeaders", Value=source.HasHeaders , DbType=System.Data.DbType.Int32 },

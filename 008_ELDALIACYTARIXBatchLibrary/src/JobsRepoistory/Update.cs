@@ -39,13 +39,12 @@ namespace ELDALIA.CYTARIX.Batch.Library.JobsRepoistory
                 // Only JobFiles rows that already exist are updated. If none exists for this job,
                 // the UPDATE affects zero rows and no file row is created.
                 string sqlUpdateExistingFile = "UPDATE JobFiles SET FileName=@FileName,FilePath=@FilePath,FileTypeID=@FileTypeID,HasColumnHeaders=@HasColumnHeaders,FileDelimitorID=@FileDelimitorID,OtherDelimitor=@OtherDelimitor,FileDelimitor=@FileDelimitor,FileType=@FileType WHERE JobID=@JobID";
-                // FileName is the text after the last backslash, the same as on create:
-                // "D:\feeds\a.csv" gives "a.csv".
-                string[] filePath = source.FilePathLocation.Split('\\');
+                // FileName is the file name of the path, the same as on create: "D:\feeds\a.csv"
+                // gives "a.csv".
                 List<SQLiteParameter> paramsUpdateExistingFile = new List<SQLiteParameter>
                 {
                     new SQLiteParameter() { ParameterName="@JobID", Value=existingJobID , DbType= System.Data.DbType.Int32 },
-                    new SQLiteParameter() { ParameterName="@FileName", Value=filePath.Last() , DbType= System.Data.DbType.String },
+                    new SQLiteParameter() { ParameterName="@FileName", Value=System.IO.Path.GetFileName(source.FilePathLocation) , DbType= System.Data.DbType.String },
                     new SQLiteParameter() { ParameterName="@FilePath", Value=source.FilePathLocation , DbType= System.Data.DbType.String },
                     new SQLiteParameter() { ParameterName="@FileTypeID", Value=source.FileTypeID , DbType= System.Data.DbType.Int32 },
                     new SQLiteParameter() { ParameterName="@HasColumnHeaders", Value=source.HasHeaders , DbType= System.Data.DbType.Int32 },
