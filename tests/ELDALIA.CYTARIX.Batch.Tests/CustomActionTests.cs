@@ -24,7 +24,7 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             cytarix = TestEnvironment.StartCytarix();
         }
 
-        public void Dispose() => cytarix.Kill();
+        public void Dispose() => cytarix.Stop();
 
         /// <summary>
         /// A job that maps the translation node to the carrier-code column and exports the label

@@ -27,7 +27,7 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             cytarix = TestEnvironment.StartCytarix();
         }
 
-        public void Dispose() => cytarix.Kill();
+        public void Dispose() => cytarix.Stop();
 
         /// <summary>
         /// Starts the service, drops the file at the job's path as a user would (moved in whole),

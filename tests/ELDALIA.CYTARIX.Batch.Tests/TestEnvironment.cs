@@ -92,6 +92,13 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             return process;
         }
 
+        public static void Stop(this Process process)
+        {
+            if (!process.HasExited)
+                process.Kill();
+            process.WaitForExit();
+        }
+
         public static void WaitFor(Func<bool> condition, int seconds = 30)
         {
             var end = DateTime.Now.AddSeconds(seconds);

@@ -230,8 +230,8 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                             var record = await HandleXmlResponse(rowIndex, request, executionDetails, totalRecords, response);
                             if (!record.ProcessedSuccessfully)
                             {
-                                // failureCount is never reset on success, so failures are counted
-                                // in total, not only when they happen in a row.
+                                // failureCount is reset on success, so only failures that happen
+                                // in a row are counted.
                                 failureCount++;
                                 processedRecords.Add(new ProcessedRecord
                                 {
@@ -243,7 +243,11 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                                     XmlResponse = response.Content
                                 });
                             }
-                            else processedRecords.Add(new ProcessedRecord { ProcessedSuccessfully = record.ProcessedSuccessfully, PlaceHolderRequested = false, DataSourceIndex = rowIndex, FailedReason = null, XmlRequest = request, XmlResponse = response.Content });
+                            else
+                            {
+                                failureCount = 0;
+                                processedRecords.Add(new ProcessedRecord { ProcessedSuccessfully = record.ProcessedSuccessfully, PlaceHolderRequested = false, DataSourceIndex = rowIndex, FailedReason = null, XmlRequest = request, XmlResponse = response.Content });
+                            }
                         }
                         else
                         {
