@@ -56,7 +56,9 @@ namespace ELDALIA.CYTARIX.Batch.PostUninstallActions
 
                 Process uninstallProcess = new Process();
 
-                uninstallProcess.StartInfo.FileName = installDir + "\\PB.CYTARIX.Batch.WindowService.exe";
+                // Path.Combine keeps the exe's folder whole where the separator is not a backslash (Mono), so
+                // the service finds its own assemblies beside it.
+                uninstallProcess.StartInfo.FileName = Path.Combine(installDir, "PB.CYTARIX.Batch.WindowService.exe");
                 uninstallProcess.StartInfo.Arguments = "uninstall";
                 // With UseShellExecute false the "runas" verb is not applied, so the child process
                 // gets this helper's own rights.
