@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ELDALIA.CYTARIX.Batch.Library.StaticTypes;
+using static ELDALIA.CYTARIX.Batch.Library.StaticTypes;
 
 namespace ELDALIA.CYTARIX.Batch.ValidationRules
 {

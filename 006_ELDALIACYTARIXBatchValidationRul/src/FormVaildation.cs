@@ -14,7 +14,7 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
         /// </summary>
         /// <param name="control">The control.</param>
         /// <param name="errorContent">Content of the error.</param>
-        public static void ShowInvalidControlMessage(TextBox control, object errorContent)
+        public static void ShowInvalidControlMessage(this TextBox control, object errorContent)
         {
             var bExpr = BindingOperations.GetBindingExpression(control, TextBox.TextProperty);
             var bExprBase = BindingOperations.GetBindingExpressionBase(control, TextBox.TextProperty);
@@ -39,7 +39,7 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
         /// </summary>
         /// <param name="control">The control.</param>
         /// <param name="errorContent">Content of the error.</param>
-        public static void ShowInvalidControlMessage(ComboBox control, object errorContent)
+        public static void ShowInvalidControlMessage(this ComboBox control, object errorContent)
         {
             var bExpr = BindingOperations.GetBindingExpression(control, ComboBox.TextProperty);
             var bExprBase = BindingOperations.GetBindingExpressionBase(control, ComboBox.TextProperty);
@@ -55,7 +55,7 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
         /// <summary>
         /// Does nothing when the Text property has no binding.
         /// </summary>
-        public static void ClearInvalidControlMessage(TextBox control)
+        public static void ClearInvalidControlMessage(this TextBox control)
         {
             var bExpr = BindingOperations.GetBindingExpression(control, TextBox.TextProperty);
             var bExprBase = BindingOperations.GetBindingExpressionBase(control, TextBox.TextProperty);
@@ -64,7 +64,7 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
                 Validation.ClearInvalid(bExprBase);
         }
 
-        public static void ClearInvalidControlMessage(ComboBox control)
+        public static void ClearInvalidControlMessage(this ComboBox control)
         {
             var bExpr = BindingOperations.GetBindingExpression(control, ComboBox.TextProperty);
             var bExprBase = BindingOperations.GetBindingExpressionBase(control, ComboBox.TextProperty);

@@ -7,7 +7,7 @@ namespace ELDALIA.CYTARIX.Batch.Library
     {
         public enum ModalType
         {
-            IsError, IsInfo, IsSuccess, IsWarning, IsPage
+            Error, Info, Success, Warning, Page
         }
     }
 }
