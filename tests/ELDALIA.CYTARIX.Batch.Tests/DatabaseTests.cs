@@ -31,28 +31,42 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         }
 
         [Fact]
-        public void SavedJobIsCreatedUpdatedReadBackAndDeleted()
+        public void JobAsTheWizardFillsItIsSavedEditedReadBackAndDeleted()
         {
             var folder = TestEnvironment.NewFolder();
-            var job = TestEnvironment.SaveAndLoad(TestEnvironment.NewJob("Orders", Path.Combine(folder, "orders.csv"), folder, TestEnvironment.ShipmentColumns));
+            var job = TestEnvironment.NewJob("Orders", Path.Combine(folder, "orders.txt"), folder, TestEnvironment.ShipmentColumns, "FIXED WIDTH");
+            job.FixedWidthColumnDefinitions = new List<FixedWidthColumnDefinition> { new FixedWidthColumnDefinition { Name = "CarrierCode", Width = 6 }, new FixedWidthColumnDefinition { Name = "Weight", Width = 4 } };
 
-            Assert.Equal("Orders", job.JobName);
-            Assert.Equal("orders.csv", new JobFiles().GetList().Single().FileName);
-            Assert.Equal(9, job.MappedNodesWithValue.Count);
-            Assert.Equal("export.csv", job.JobExports.FileName);
-            Assert.Equal(3, job.JobExportMappings.Count);
+            var saved = TestEnvironment.SaveAndLoad(job);
 
-            job.JobName = "Orders renamed";
-            job.RunInOrder = "True";
-            job.FilePathLocation = Path.Combine(folder, "renamed.csv");
-            job.MappedNodesWithValue.RemoveAt(job.MappedNodesWithValue.Count - 1);
-            job.JobExportMappings.RemoveAt(0);
-            job.SaveJob();
+            Assert.Equal("Orders", saved.JobName);
+            Assert.Equal(1, saved.HasHeaders);
+            Assert.Equal("FIXED WIDTH", saved.FileDelimitor);
+            Assert.Equal(new JobFileTypeDelimitors().GetFixedWidthDelimitor().ID, saved.FileDelimitorID);
+            Assert.Equal(new[] { "CarrierCode:6", "Weight:4" }, saved.FixedWidthColumnDefinitions.Select(c => c.Name + ":" + c.Width));
+            Assert.Equal("orders.txt", new JobFiles().GetList().Single().FileName);
+            Assert.Equal(9, saved.MappedNodesWithValue.Count);
+            Assert.Equal("export.csv", saved.JobExports.FileName);
+            Assert.Equal(3, saved.JobExportMappings.Count);
 
-            var updated = new BatchJob().GetJob(job.ID.Value);
+            saved.JobName = "Orders renamed";
+            saved.RunInOrder = "True";
+            saved.LastModifiedBy = "editor";
+            saved.LastModifiedDTG = "12/15/2026 10:00:00";
+            saved.FilePathLocation = Path.Combine(folder, "renamed.txt");
+            saved.FixedWidthColumnDefinitions.Add(new FixedWidthColumnDefinition { Name = "CompanyName", Width = 12 });
+            saved.MappedNodesWithValue.RemoveAt(saved.MappedNodesWithValue.Count - 1);
+            saved.JobExportMappings.RemoveAt(0);
+            saved.SaveJob();
+
+            var updated = new BatchJob().GetJob(saved.ID.Value);
             Assert.Equal("Orders renamed", updated.JobName);
             Assert.Equal("True", updated.RunInOrder);
-            Assert.Equal("renamed.csv", new JobFiles().GetList().Single().FileName);
+            Assert.Equal("tester", updated.CreatedBy);
+            Assert.Equal("editor", updated.LastModifiedBy);
+            Assert.Equal("12/15/2026 10:00:00", updated.LastModifiedDTG);
+            Assert.Equal("renamed.txt", new JobFiles().GetList().Single().FileName);
+            Assert.Equal(3, updated.FixedWidthColumnDefinitions.Count);
             Assert.Equal(8, updated.MappedNodesWithValue.Count);
             Assert.Equal(2, updated.JobExportMappings.Count);
             Assert.Single(new JobExports().GetList());
@@ -61,6 +75,7 @@ namespace ELDALIA.CYTARIX.Batch.Tests
 
             Assert.Empty(new Jobs().GetList());
             Assert.Empty(new JobFiles().GetList());
+            Assert.Empty(new JobFixedWidthColumns().GetList());
             Assert.Empty(new JobMappings().GetList());
             Assert.Empty(new JobExports().GetList());
             Assert.Empty(new JobExportMappings().GetList());

@@ -1,4 +1,5 @@
 using ELDALIA.CYTARIX.Batch.Data.Models;
+using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
 using ELDALIA.CYTARIX.Batch.Library.FileProcessing;
 using System.Collections.Generic;
@@ -25,6 +26,25 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             Assert.Equal('\t', Separator("TAB"));
             Assert.Equal(';', Separator("OTHER", ";"));
             Assert.Equal(',', Separator(null));
+        }
+
+        [Fact]
+        public void RecordCountsComeFromTheReaderOfTheJobsFileKind()
+        {
+            var folder = TestEnvironment.NewFolder();
+            var fixedWidth = new JobFileTypeDelimitors().GetFixedWidthDelimitor();
+            File.WriteAllText(Path.Combine(folder, "data.txt"), "A1|x\nB2|y\nC3|z\n");
+            var job = new BatchJob { FilePathLocation = Path.Combine(folder, "data.txt"), FileTypeID = new JobFileTypes().GetDelimitedType().ID, FileDelimitor = "PIPE", HasHeaders = 1 };
+            Assert.Equal(2, job.GetRecordCounts());
+
+            job.FileDelimitorID = fixedWidth.ID;
+            job.FixedWidthColumnDefinitions = new List<FixedWidthColumnDefinition> { new FixedWidthColumnDefinition { Name = "Line", Width = 4 } };
+            job.HasHeaders = 0;
+            Assert.Equal(3, job.GetRecordCounts());
+
+            job.FileTypeID = new JobFileTypes().GetExcelType().ID;
+            job.FilePathLocation = Path.Combine(TestEnvironment.RepositoryRoot, "tests/data/orders.xlsx");
+            Assert.Equal(4, job.GetRecordCounts());
         }
 
         [Fact]

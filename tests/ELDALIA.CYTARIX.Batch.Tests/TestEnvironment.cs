@@ -78,6 +78,8 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             return process;
         }
 
+        public static string CytarixUrl { get; private set; }
+
         /// <summary>
         /// Starts the CYTARIX stand-in and saves API settings row 1 pointing at it.
         /// </summary>
@@ -85,10 +87,10 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         {
             var port = FreePort();
             var process = StartPython("stubs/Cytarix/cytarix_standin.py", $"{port} {User} {ApiKey} \"{Path.Combine(RepositoryRoot, "stubs/Cytarix/carriers.csv")}\"");
-            var url = $"http://127.0.0.1:{port}/";
-            WaitFor(() => { try { return new Uri(url).TenantIsReachableAsync().Result; } catch { return false; } });
+            CytarixUrl = $"http://127.0.0.1:{port}/";
+            WaitFor(() => { try { return new Uri(CytarixUrl).TenantIsReachableAsync().Result; } catch { return false; } });
             if (saveSettings)
-                new CytarixApiSettings { URL = url, Username = User, ApiKey = ApiKey }.InsertItem();
+                new CytarixApiSettings { URL = CytarixUrl, Username = User, ApiKey = ApiKey }.InsertItem();
             return process;
         }
 

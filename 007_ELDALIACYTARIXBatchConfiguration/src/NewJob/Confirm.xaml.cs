@@ -41,9 +41,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
 
             JobExports jobExports = batchJob.JobExports;
 
-            // The import schema label is looked up with the export SchemaID, so both schema labels
-            // always show the same name.
-            lblImportSchema.Content = new CytarixXmlSchemas().GetItemByID(jobExports.SchemaID).SchemaName;
+            // The import schema is the one the request nodes were mapped from.
+            lblImportSchema.Content = new CytarixXmlSchemas().GetItemByID(batchJob.MappedNodesWithValue[0].SchemaID).SchemaName;
 
             lblInOrder.Content = batchJob.RunInOrder;
 

@@ -8,7 +8,7 @@ using ELDALIA.CYTARIX.Batch.Data.Models;
 using ELDALIA.CYTARIX.Batch.Library.PBDesign;
 using ELDALIA.CYTARIX.Batch.Library.FileProcessing;
 using ELDALIA.CYTARIX.Batch.Library.Nav;
-using ELDALIA.CYTARIX.Batch.Data;
+using SqliteSchema = ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
 using System.Windows.Markup;
 
 namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob

@@ -41,6 +41,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 // This remembers whether the job had headers when it was loaded. The unchecked
                 // handler uses it to warn only when headers are being removed from a saved job.
                 _hadHeaders = batchJob.HasHeaders == 1;
+                ckbHadHeaders.IsChecked = _hadHeaders;
+                ckbProcessInOrder.IsChecked = batchJob.RunInOrder == "True";
             }
 
             this.DataContext = batchJob;
@@ -190,6 +192,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 // DateTime.Now.ToString().
                 batchJob.CreatedDTG = DateTime.Now.ToString();
                 batchJob.RunInOrder = ckbProcessInOrder.IsChecked == true ? "True" : "False";
+                batchJob.HasHeaders = ckbHadHeaders.IsChecked == true ? 1 : 0;
                 batchJob.FilePathLocation = fileFolderBrowser.GetControlValue(true);
                 JobFileTypes selectedType = (JobFileTypes)ddlFileType.SelectedValue;
                 batchJob.FileTypeID = selectedType.ID;

@@ -34,7 +34,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             InitializeComponent();
 
             //cbox data
-            cboxRequestType.ItemsSourceIsRequest<CytarixXmlSchemas>(isRequest: true);
+            cboxRequestType.ItemsSourceIsRequest<CytarixXmlSchemas>(enabled: true);
 
             // get info
             batchJob = existingBatchJob;
@@ -64,9 +64,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 var selectedSchema = (CytarixXmlSchemas)cboxRequestType.SelectedItem;
 
                 // Select statement needs to return tupal of groupby then byordering
-                tvMappedNodes.ItemsSource<CytarixXmlSchemaDefinition>(id: selectedSchema.ID, searchColName: "SchemaID",
-                        groupBySort: x => (x.ParentNodeName, x.NodeName), byOrderingReq: x => x.RequiredBool,
-                        bySorting: x => x.ParentNodeName, mappedColumns: ImportDataColumns);
+                tvMappedNodes.ItemsSource<CytarixXmlSchemaDefinition>(ID: selectedSchema.ID, FK: "SchemaID",
+                        orderBy: x => (x.ParentNodeName, x.NodeName), orderByDesc: x => x.RequiredBool,
+                        groupBy: x => x.ParentNodeName, importDataColumns: ImportDataColumns);
 
                 VersionDefinedFrom.Content = "XML Schema last updated " + selectedSchema.GetLastUpdated();
             }

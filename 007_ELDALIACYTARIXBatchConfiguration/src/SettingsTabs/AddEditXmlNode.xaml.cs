@@ -1,7 +1,5 @@
-using CW = ELDALIA.CYTARIX.Batch.Library.Constants.CommonWords;
 using ELDALIA.CYTARIX.Batch.CustomControls;
 using ELDALIA.CYTARIX.Batch.Data.Models;
-using ELDALIA.CYTARIX.Batch.Data.Models.Sqlite;
 using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
 using ELDALIA.CYTARIX.Batch.ValidationRules;

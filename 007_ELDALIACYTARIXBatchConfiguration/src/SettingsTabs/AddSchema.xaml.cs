@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Controls;
-using ELDALIA.CYTARIX.Batch.Data.Models.Sqlite;
 using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
-using CW = ELDALIA.CYTARIX.Batch.Library.Constants.CommonWords;
 
 using ELDALIA.CYTARIX.Batch.ValidationRules;
 using ELDALIA.CYTARIX.Batch.CustomControls;

@@ -1,13 +1,9 @@
 using ELDALIA.CYTARIX.Batch.CustomControls;
-using ELDALIA.CYTARIX.Batch.Data.Models.Sqlite;
 using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
-using ELDALIA.CYTARIX.Batch.Library.Constants.Schemas;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
-using ELDALIA.CYTARIX.Batch.Library.Utilities;
 using ELDALIA.CYTARIX.Batch.ValidationRules;
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -111,7 +107,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 try
                 {
                     // Update ViewModel from Form
-                    CustomActionItem.DLLFileName = DllName.GetControlValue();
+                    CustomActionItem.DLLFileName = DllName.GetControlValue().RemoveFilePath();
                     CustomActionItem.UpdateItem();
                     
                     // Refresh Combobox ItemSource
@@ -136,7 +132,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 try
                 {
                     // Update ViewModel from Form
-                    CustomActionItem.DLLFileName = DllName.GetControlValue();
+                    CustomActionItem.DLLFileName = DllName.GetControlValue().RemoveFilePath();
                     CustomActionItem.InsertItem();
 
                     // Refresh Combobox ItemSource

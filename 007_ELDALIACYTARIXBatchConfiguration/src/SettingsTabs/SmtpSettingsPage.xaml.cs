@@ -133,6 +133,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
         private void SmtpPass_Loaded(object sender, RoutedEventArgs e)
         {
             smtpSettings = new SmtpSettings().GetItemByID(1);
+            DataContext = smtpSettings;
 
             SmtpServer.Text = smtpSettings.Server;
             SmtpPort.Text = smtpSettings.Port;

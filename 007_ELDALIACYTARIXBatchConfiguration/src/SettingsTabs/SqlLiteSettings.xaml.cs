@@ -127,7 +127,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                         AppSettings.WriteAppSetting("SharedDB", "True");
                     }
                     var result = new FormSubmissionResult { Message = "SQLite Settings Successfully Saved" };
-                    FormResults.ResultsType = StaticTypes.ModalType.Toaster;
+                    FormResults.ResultsType = StaticTypes.ModalType.Success;
                     FormResults.Results = new List<FormSubmissionResult> { result };
                     // The form is set clean only after both settings have been written; if either
                     // write throws, it stays dirty and the error is shown instead.
@@ -136,7 +136,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 catch (Exception ex)
                 {
                     var result = new FormSubmissionResult { Message = ex.Message };
-                    FormResults.ResultsType = StaticTypes.ModalType.Failed;
+                    FormResults.ResultsType = StaticTypes.ModalType.Error;
                     FormResults.Results = new List<FormSubmissionResult> { result };
                 }
                 Extenstion.ToasterResults(Modal, FormResults);

@@ -3,7 +3,6 @@ using ELDALIA.CYTARIX.Batch.Data.Models;
 using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
 using ELDALIA.CYTARIX.Batch.Library;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
-using ELDALIA.CYTARIX.Batch.Library.FileHandlers;
 using ELDALIA.CYTARIX.Batch.Sqlite;
 using ELDALIA.CYTARIX.Batch.ValidationRules;
 using System;
@@ -210,8 +209,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
 
                 using (var conn = new Database(AppSettings.SqliteDBPath))
                 {
-                    // SettingsExists is set only by GetSavedData, so after a first insert it stays
-                    // false until the page reloads and a second save inserts again.
+                    // SettingsExists comes from GetSavedData and is set by the first insert, so later
+                    // saves in the same visit update row 1 instead of inserting another row.
                     if (SettingsExists)
                     {
                         Spinner.ReportProgress("Processing ", IntExtensions.DivideBy(6, 5), true);
@@ -243,6 +242,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                         };
 
                         conn.ExecuteNonQuery(sqlInsert, insertParams);
+                        SettingsExists = true;
                     }
 
 

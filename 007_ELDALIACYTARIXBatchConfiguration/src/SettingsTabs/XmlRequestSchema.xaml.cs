@@ -1,12 +1,8 @@
 using ELDALIA.CYTARIX.Batch.CustomControls;
-using ELDALIA.CYTARIX.Batch.CustomControls.Toaster;
-using ELDALIA.CYTARIX.Batch.Data.Models.SqliteModels;
 using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
-using ELDALIA.CYTARIX.Batch.Data.SqliteDataAccess;
 using ELDALIA.CYTARIX.Batch.Library;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
 using ELDALIA.CYTARIX.Batch.ValidationRules;
-using ELDALIA.CYTARIX.Batch.ValidationRules.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -174,7 +170,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                     };
                     // FormResults is a single field that is reused on every click, so each result
                     // replaces both the type and the list from the click before.
-                    FormResults.ResultsType = StaticTypes.ModalType.SUCCESS;
+                    FormResults.ResultsType = StaticTypes.ModalType.Success;
                     FormResults.Results = new List<FormSubmissionResult>() { result };
                 }
                 catch (Exception ex)
@@ -183,7 +179,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                     {
                         Message = ex.Message
                     };
-                    FormResults.ResultsType = StaticTypes.ModalType.DANGER;
+                    FormResults.ResultsType = StaticTypes.ModalType.Error;
                     FormResults.Results = new List<FormSubmissionResult>() { result };
                 }
                 Modal.ToasterResults(FormResults);

@@ -30,8 +30,8 @@ namespace ELDALIA.CYTARIX.Batch.Library.JobsRepoistory
                 List<SQLiteParameter> paramsUpdateExisting = new List<SQLiteParameter>
                 {
                     new SQLiteParameter() { ParameterName="@Name", Value=source.JobName , DbType= System.Data.DbType.String },
-                    new SQLiteParameter() { ParameterName="@LastModifiedBy", Value=source.CreatedBy , DbType= System.Data.DbType.String },
-                    new SQLiteParameter() { ParameterName="@LastModifiedDTG", Value=source.CreatedDTG , DbType= System.Data.DbType.String},
+                    new SQLiteParameter() { ParameterName="@LastModifiedBy", Value=source.LastModifiedBy , DbType= System.Data.DbType.String },
+                    new SQLiteParameter() { ParameterName="@LastModifiedDTG", Value=source.LastModifiedDTG , DbType= System.Data.DbType.String},
                     new SQLiteParameter() { ParameterName="@RunInOrder", Value=source.RunInOrder , DbType= System.Data.DbType.String},
                     new SQLiteParameter() { ParameterName="@ID", Value=existingJobID , DbType= System.Data.DbType.String},
                 };
