@@ -6,6 +6,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml;
 using Xunit;
 
@@ -45,7 +46,7 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         static ExecutionDetails Generate(BatchJob job) => XmlHelper.GenerateXmlRequests(new ExecutionDetails(job.ID.Value));
 
         [Fact]
-        public void TranslationAndLabelPluginsRunInsideAJob()
+        public async Task TranslationAndLabelPluginsRunInsideAJob()
         {
             AddAction(Translation, "Import");
             AddAction(Label, "Export");
@@ -58,7 +59,7 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             Assert.Equal("Package", request.SelectSingleNode("//TelrinoShipRequest/Packages/Package/PackageType").InnerText);
             Assert.Equal("1", request.SelectSingleNode("//TelrinoShipRequest/Billing/PayerType").InnerText);
 
-            details = XmlHelper.SendXmlRequestsAsync(details).Result;
+            details = await XmlHelper.SendXmlRequestsAsync(details);
             details = XmlHelper.ConvertReponsesToExportTable(details);
             Exporter.ExportToCsv(details);
 

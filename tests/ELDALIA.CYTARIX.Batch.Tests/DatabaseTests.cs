@@ -6,6 +6,7 @@ using ELDALIA.CYTARIX.Batch.Library.Helpers;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace ELDALIA.CYTARIX.Batch.Tests
@@ -82,13 +83,13 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         }
 
         [Fact]
-        public void SendingStopsWhenNoApiSettingsAreSaved()
+        public async Task SendingStopsWhenNoApiSettingsAreSaved()
         {
             var folder = TestEnvironment.NewFolder();
             var job = TestEnvironment.SaveAndLoad(TestEnvironment.NewJob("No API", Path.Combine(folder, "orders.csv"), folder, TestEnvironment.ShipmentColumns));
             var details = new ExecutionDetails(job.ID.Value) { XmlRequests = new List<string> { "<TelrinoShipRequest/>" } };
 
-            details = XmlHelper.SendXmlRequestsAsync(details).Result;
+            details = await XmlHelper.SendXmlRequestsAsync(details);
 
             Assert.False(details.Status.IsComplete);
             Assert.Equal("API Settings are invalid", details.Status.Exception.Message);

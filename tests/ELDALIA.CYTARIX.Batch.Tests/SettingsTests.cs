@@ -5,6 +5,7 @@ using ELDALIA.CYTARIX.Batch.Library.Extensions;
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace ELDALIA.CYTARIX.Batch.Tests
@@ -17,16 +18,16 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         public SettingsTests() => TestEnvironment.FreshDatabase();
 
         [Fact]
-        public void TenantUrlIsCheckedForFormReachabilityAndApiKey()
+        public async Task TenantUrlIsCheckedForFormReachabilityAndApiKey()
         {
             var cytarix = TestEnvironment.StartCytarix(saveSettings: false);
             try
             {
                 var url = new Uri(TestEnvironment.CytarixUrl);
                 Assert.True(url.IsValidAsync());
-                Assert.True(url.TenantIsReachableAsync().Result);
-                Assert.True(url.ApiKeyIsValid(new TenantApi { Url = url, Username = TestEnvironment.User, ApiKey = TestEnvironment.ApiKey }).Result);
-                Assert.False(url.ApiKeyIsValid(new TenantApi { Url = url, Username = TestEnvironment.User, ApiKey = "wrong" }).Result);
+                Assert.True(await url.TenantIsReachableAsync());
+                Assert.True(await url.ApiKeyIsValid(new TenantApi { Url = url, Username = TestEnvironment.User, ApiKey = TestEnvironment.ApiKey }));
+                Assert.False(await url.ApiKeyIsValid(new TenantApi { Url = url, Username = TestEnvironment.User, ApiKey = "wrong" }));
             }
             finally
             {
@@ -68,7 +69,7 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             nodes.DeleteByID();
             new CytarixXmlSchemas().GetListToBeDeleted("ID", schema.ID.ToString()).DeleteByID();
 
-            Assert.Empty(new CytarixXmlSchemaDefinition().GetList().Where(n => n.SchemaID == schema.ID));
+            Assert.DoesNotContain(new CytarixXmlSchemaDefinition().GetList(), n => n.SchemaID == schema.ID);
             Assert.Equal(2, new CytarixXmlSchemas().GetList().Count);
             Assert.Throws<ArgumentException>(() => new CytarixXmlSchemaDefinition().GetListToBeDeleted("SchemaID; DROP TABLE Jobs", "1"));
         }
