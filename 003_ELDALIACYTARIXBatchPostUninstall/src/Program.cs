@@ -56,8 +56,8 @@ namespace ELDALIA.CYTARIX.Batch.PostUninstallActions
 
                 Process uninstallProcess = new Process();
 
-                // Path.Combine keeps the exe's folder whole where the separator is not a backslash (Mono), so
-                // the service finds its own assemblies beside it.
+                // Path.Combine keeps the exe's folder whole where the separator is not a backslash
+                // (Mono), so the service finds its own assemblies beside it.
                 uninstallProcess.StartInfo.FileName = Path.Combine(installDir, "PB.CYTARIX.Batch.WindowService.exe");
                 uninstallProcess.StartInfo.Arguments = "uninstall";
                 // With UseShellExecute false the "runas" verb is not applied, so the child process
