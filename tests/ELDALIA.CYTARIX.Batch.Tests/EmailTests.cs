@@ -3,7 +3,6 @@ using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
 using ELDALIA.CYTARIX.Batch.Library;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
 using ELDALIA.CYTARIX.Batch.Library.Helpers;
-using ELDALIA.CYTARIX.Batch.WindowService;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -69,23 +68,18 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         static string Row(int weight) => $"UPSG,{weight},Co,1 Main St,Town,ST,12345,US\n";
 
         /// <summary>
-        /// Drops the job's file while the service runs, and stops the service once the mail is in.
+        /// Drops the job's file again while the service runs, and stops the service once the mail
+        /// is in.
         /// </summary>
         string DropThroughService(BatchJob job)
         {
-            var staged = Path.Combine(TestEnvironment.NewFolder(), "orders.csv");
-            File.Move(job.FilePathLocation, staged);
-            var service = new Service();
-            service.Start();
-            try
+            var content = File.ReadAllText(job.FilePathLocation);
+            File.Delete(job.FilePathLocation);
+            return TestEnvironment.WhileServiceRuns(() =>
             {
-                File.Move(staged, job.FilePathLocation);
+                TestEnvironment.DropFile(job.FilePathLocation, p => File.WriteAllText(p, content));
                 return WaitForMail().Single();
-            }
-            finally
-            {
-                service.Stop();
-            }
+            });
         }
 
         [Fact]

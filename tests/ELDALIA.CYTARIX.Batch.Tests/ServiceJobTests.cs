@@ -1,9 +1,7 @@
 using ELDALIA.CYTARIX.Batch.Data.Models;
 using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
-using ELDALIA.CYTARIX.Batch.Library.FileProcessing;
 using ELDALIA.CYTARIX.Batch.Library.Helpers;
-using ELDALIA.CYTARIX.Batch.WindowService;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -30,33 +28,20 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         public void Dispose() => cytarix.Stop();
 
         /// <summary>
-        /// Starts the service, drops the file at the job's path as a user would (moved in whole),
-        /// and waits until the job's CSV export is written.
+        /// Drops the file at the job's path while the service runs, and waits until the job's
+        /// CSV export is written.
         /// </summary>
         static List<string[]> RunThroughService(BatchJob job, Action<string> writeFile)
         {
             job.SaveJob();
-            var service = new Service();
-            service.Start();
-            try
+            return TestEnvironment.WhileServiceRuns(() =>
             {
-                DropFile(job.FilePathLocation, writeFile);
+                TestEnvironment.DropFile(job.FilePathLocation, writeFile);
                 var export = Path.Combine(job.JobExports.FilePath, job.JobExports.FileName);
                 TestEnvironment.WaitFor(() => File.Exists(export));
                 TestEnvironment.WaitFor(() => !new FileInfo(export).IsLocked());
                 return TestEnvironment.ReadCsv(export);
-            }
-            finally
-            {
-                service.Stop();
-            }
-        }
-
-        static void DropFile(string path, Action<string> writeFile)
-        {
-            var staged = Path.Combine(TestEnvironment.NewFolder(), Path.GetFileName(path));
-            writeFile(staged);
-            File.Move(staged, path);
+            });
         }
 
         static void AssertShipmentExport(List<string[]> rows)
@@ -122,21 +107,15 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         {
             var job = TestEnvironment.NewJob("Archive", Path.Combine(InputFolder, "orders.csv"), ExportFolder, TestEnvironment.ShipmentColumns);
             job.SaveJob();
-            var service = new Service();
-            service.Start();
-            try
+            TestEnvironment.WhileServiceRuns(() =>
             {
                 foreach (var name in new[] { "orders.csv", "orders__1.csv", "orders__2.csv" })
                 {
-                    DropFile(job.FilePathLocation, p => File.WriteAllText(p, TestEnvironment.ShipmentCsv));
+                    TestEnvironment.DropFile(job.FilePathLocation, p => File.WriteAllText(p, TestEnvironment.ShipmentCsv));
                     TestEnvironment.WaitFor(() => File.Exists(Path.Combine(InputFolder, "ProcessedFiles", name)));
                     TestEnvironment.WaitFor(() => !File.Exists(job.FilePathLocation));
                 }
-            }
-            finally
-            {
-                service.Stop();
-            }
+            });
         }
 
         [Theory]

@@ -94,6 +94,35 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             return process;
         }
 
+        /// <summary>
+        /// Runs the batch service, as its host does, while action runs, then stops it.
+        /// </summary>
+        public static T WhileServiceRuns<T>(Func<T> action)
+        {
+            var service = new ELDALIA.CYTARIX.Batch.WindowService.Service();
+            service.Start();
+            try
+            {
+                return action();
+            }
+            finally
+            {
+                service.Stop();
+            }
+        }
+
+        public static void WhileServiceRuns(Action action) => WhileServiceRuns(() => { action(); return true; });
+
+        /// <summary>
+        /// Drops a file at path as a user would: written elsewhere, then moved in whole.
+        /// </summary>
+        public static void DropFile(string path, Action<string> writeFile)
+        {
+            var staged = Path.Combine(NewFolder(), Path.GetFileName(path));
+            writeFile(staged);
+            File.Move(staged, path);
+        }
+
         public static void Stop(this Process process)
         {
             if (!process.HasExited)
