@@ -37,12 +37,20 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             return TestEnvironment.WhileServiceRuns(() =>
             {
                 TestEnvironment.DropFile(job.FilePathLocation, writeFile);
-                var export = Path.Combine(job.JobExports.FilePath, job.JobExports.FileName);
-                TestEnvironment.WaitFor(() => File.Exists(export));
-                TestEnvironment.WaitFor(() => !new FileInfo(export).IsLocked());
-                return TestEnvironment.ReadCsv(export);
+                return ReadExportWhenWritten(job);
             });
         }
+
+        static List<string[]> ReadExportWhenWritten(BatchJob job)
+        {
+            var export = Path.Combine(job.JobExports.FilePath, job.JobExports.FileName);
+            TestEnvironment.WaitFor(() => File.Exists(export));
+            TestEnvironment.WaitFor(() => !new FileInfo(export).IsLocked());
+            return TestEnvironment.ReadCsv(export);
+        }
+
+        static string ThirtyShipmentsTo(string country) => TestEnvironment.ShipmentCsv.Split('\n')[0] + "\n" +
+            string.Concat(Enumerable.Range(1, 30).Select(i => $"UPSG,{i},Co {i},{i} Main St,Town,ST,{10000 + i},{country}\n"));
 
         static void AssertShipmentExport(List<string[]> rows)
         {
@@ -125,13 +133,37 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         {
             var job = TestEnvironment.NewJob(name, Path.Combine(InputFolder, "many.csv"), ExportFolder, TestEnvironment.ShipmentColumns);
             job.RunInOrder = runInOrder;
-            var body = string.Concat(Enumerable.Range(1, 30).Select(i => $"UPSG,{i},Co {i},{i} Main St,Town,ST,{10000 + i},US\n"));
 
-            var rows = RunThroughService(job, p => File.WriteAllText(p, TestEnvironment.ShipmentCsv.Split('\n')[0] + "\n" + body));
+            var rows = RunThroughService(job, p => File.WriteAllText(p, ThirtyShipmentsTo("US")));
 
             Assert.Equal(Enumerable.Range(1, 30).Select(i => i.ToString()), rows.Skip(1).Select(r => r[0]).OrderBy(int.Parse));
             Assert.All(rows.Skip(1), r => Assert.Equal("1", r[4]));
             Assert.Equal(30, rows.Skip(1).Select(r => r[1]).Distinct().Count());
+        }
+
+        [Fact]
+        public void JobsWhoseFilesAreDroppedTogetherExportOnlyTheirOwnRows()
+        {
+            var jobs = new[] { "US", "GB" }.Select(country =>
+            {
+                var job = TestEnvironment.NewJob(country, Path.Combine(InputFolder, country + ".csv"), Path.Combine(ExportFolder, country), TestEnvironment.ShipmentColumns);
+                Directory.CreateDirectory(job.JobExports.FilePath);
+                job.SaveJob();
+                return job;
+            }).ToList();
+
+            var exports = TestEnvironment.WhileServiceRuns(() =>
+            {
+                foreach (var job in jobs)
+                    TestEnvironment.DropFile(job.FilePathLocation, p => File.WriteAllText(p, ThirtyShipmentsTo(job.JobName)));
+                return jobs.Select(ReadExportWhenWritten).ToList();
+            });
+
+            foreach (var (job, rows) in jobs.Zip(exports, (job, rows) => (job, rows)))
+            {
+                Assert.Equal(Enumerable.Range(1, 30).Select(i => i.ToString()), rows.Skip(1).Select(r => r[0]).OrderBy(int.Parse));
+                Assert.Equal(new[] { $"export_{job.JobName}.xml" }, Directory.GetFiles(job.JobExports.FilePath, "*.xml").Select(Path.GetFileName));
+            }
         }
     }
 

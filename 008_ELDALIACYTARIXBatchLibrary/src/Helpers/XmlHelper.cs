@@ -16,8 +16,8 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
 {
     /// <summary>
     /// Turns source rows into XML requests, sends them, and maps the responses into an export
-    /// table. The send state is held in static fields, so only one batch may run at a time;
-    /// starting a second run replaces the bags and semaphore used by the first.
+    /// table. The send state is held in static fields, so only one batch is sent at a time: a
+    /// second run's send step waits until the first one's has finished.
     /// </summary>
     public static class XmlHelper
     {
@@ -28,6 +28,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
         private static SemaphoreSlim _threadBins;
         private static ConcurrentBag<ProcessedRecord> _resultCollection;
         private static ConcurrentBag<PlaceHolder> _placeholders;
+        private static readonly SemaphoreSlim _oneBatchAtATime = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// Builds one export row per processed record: SourceRowIndex, the mapped columns, then
@@ -139,6 +140,19 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
         /// consecutive-failure limit; any other value sends them in parallel, up to 20 at once.
         /// </summary>
         public static async Task<ExecutionDetails> SendXmlRequestsAsync(ExecutionDetails executionDetails)
+        {
+            await _oneBatchAtATime.WaitAsync();
+            try
+            {
+                return await SendBatchAsync(executionDetails);
+            }
+            finally
+            {
+                _oneBatchAtATime.Release();
+            }
+        }
+
+        private static async Task<ExecutionDetails> SendBatchAsync(ExecutionDetails executionDetails)
         {
 
             var cytarixClient = new CytarixClient();
