@@ -117,7 +117,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                                         // Every value goes through its string form before
                                         // conversion. The target type must therefore parse that
                                         // text under the current culture, for example "12" to int.
-                                        propInfo.SetValue(item, Convert.ChangeType(reader[prop.Name].ToString(), propInfo.PropertyType), null);
+                                        propInfo.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), propInfo.PropertyType), null);
                                     }
                                 }
                             }
@@ -166,7 +166,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                                     if (prop.Name == columnName)
                                     {
                                         var propInfo = item.GetType().GetProperty(prop.Name);
-                                        propInfo.SetValue(item, Convert.ChangeType(reader[prop.Name].ToString(), propInfo.PropertyType), null);
+                                        propInfo.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), propInfo.PropertyType), null);
                                     }
                                 }
                             }
@@ -217,11 +217,11 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                                         if (propInfo.PropertyType == typeof(int?))       
                                         {
                                             // Convert Int Nullable Values
-                                            propInfo.SetValue(item, Convert.ChangeType(value, Nullable.GetUnderlyingType(propInfo.PropertyType)), null);
+                                            propInfo.SetValue(item, value == "" ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(propInfo.PropertyType)), null);
                                         }
                                         else
                                         {
-                                            propInfo.SetValue(item, Convert.ChangeType(value, propInfo.PropertyType), null);
+                                            propInfo.SetValue(item, ConvertColumnText(value, propInfo.PropertyType), null);
                                         }
                                     }
                                 }
@@ -237,8 +237,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
         }
 
         /// <summary>
-        /// Parameterised form of the list mapping. Unlike the overload above, it has no int?
-        /// branch.
+        /// Parameterised form of the list mapping.
         /// </summary>
         public List<T> ExecuteQuery<T>(string sql, List<SQLiteParameter> parameters) where T : class, new()
         {
@@ -274,7 +273,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                                     if (prop.Name == columnName)
                                     {
                                         var propInfo = item.GetType().GetProperty(prop.Name);
-                                        propInfo.SetValue(item, Convert.ChangeType(reader[prop.Name].ToString(), propInfo.PropertyType), null);
+                                        propInfo.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), propInfo.PropertyType), null);
                                     }
                                 }
                             }
@@ -463,6 +462,17 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                 // rows.
                 return mycommand.ExecuteScalar();
             }
+        }
+
+        /// <summary>
+        /// Converts a column's text to the property type; a nullable property takes the type it
+        /// wraps. A NULL column (empty text) leaves any property but a string null or at its
+        /// default.
+        /// </summary>
+        private static object ConvertColumnText(string value, Type propertyType)
+        {
+            var type = Nullable.GetUnderlyingType(propertyType) ?? propertyType;
+            return value == "" && type != typeof(string) ? null : Convert.ChangeType(value, type);
         }
 
         public void Dispose()

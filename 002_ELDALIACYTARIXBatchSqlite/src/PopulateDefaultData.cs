@@ -474,7 +474,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                 {
                     NodeName = "WayBillNumber",
                     NodeDisplayName = "WayBill Number",
-                    ParentNodeName = "Pacakge",
+                    ParentNodeName = "Package",
                     DataType = "String",
                     XPath = "//TelrinoShipResponse/Packages/Package/WayBillNumber",
                     Required = "true",
@@ -484,7 +484,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                 {
                     NodeName = "PackageReference",
                     NodeDisplayName = "Package Reference",
-                    ParentNodeName = "Pacakge",
+                    ParentNodeName = "Package",
                     DataType = "String",
                     XPath = "//TelrinoShipResponse/Packages/Package/PackageReference",
                     Required = "true",
@@ -494,7 +494,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                 {
                     NodeName = "ShipperReference",
                     NodeDisplayName = "Shipper Reference",
-                    ParentNodeName = "Pacakge",
+                    ParentNodeName = "Package",
                     DataType = "String",
                     XPath = "//TelrinoShipResponse/Packages/Package/ShipperReference",
                     Required = "true",

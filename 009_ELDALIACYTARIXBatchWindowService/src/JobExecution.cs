@@ -26,6 +26,12 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
 
         public JobStatus Status { get; set; }
 
+        /// <summary>
+        /// Runs of this job take turns, so a file that arrives while the job is busy waits until
+        /// the run before it has finished.
+        /// </summary>
+        private readonly SemaphoreSlim jobTurn = new SemaphoreSlim(1, 1);
+
         public static List<JobFiles> GetAllJobFiles()
         {
             var jobFiles = new JobFiles();
@@ -53,25 +59,24 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
             var executionDetails = new ExecutionDetails(jobID);
             executionDetails.CancelToken = cancelToken;
 
-            // The file is moved before the running check, so a file arriving while the job is busy
-            // is still archived but never processed.
-            executionDetails.BatchJob.FilePathLocation = CreateProcessPath(filePath);
-            Logger.Debug("File moved to " + executionDetails.BatchJob.FilePathLocation + " for processing.");
-
-            // The check and the ReportProgress call below are separate steps, so two events
-            // arriving together can both pass the check.
-            if (Status.IsJobRunning(JobID))
-            {
-                Logger.Debug("Batch Processing is already executing for the " + executionDetails.BatchJob.JobName + " job");
-                Logger.Debug("Ending processing thread.");
-                return;
-            }
-
-            Status.ReportProgress(JobID, true);
-            executionDetails.StartedDTG = DateTime.Now;
-
+            await jobTurn.WaitAsync();
             try
             {
+                // The file is moved once the job's turn has come, and a file that cannot be moved
+                // yet ends in the catch below.
+                executionDetails.BatchJob.FilePathLocation = CreateProcessPath(filePath);
+                Logger.Debug("File moved to " + executionDetails.BatchJob.FilePathLocation + " for processing.");
+
+                if (Status.IsJobRunning(JobID))
+                {
+                    Logger.Debug("Batch Processing is already executing for the " + executionDetails.BatchJob.JobName + " job");
+                    Logger.Debug("Ending processing thread.");
+                    return;
+                }
+
+                Status.ReportProgress(JobID, true);
+                executionDetails.StartedDTG = DateTime.Now;
+
                 Logger.Debug("Generating XML Request Documents");
                 executionDetails = XmlHelper.GenerateXmlRequests(executionDetails);
                 Logger.Debug(executionDetails.XmlRequests.Count + " XML Request Documents Generated");
@@ -79,14 +84,15 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
                 Logger.Debug("Sending XML Request Documents to CYTARIX for processing");
                 executionDetails = await XmlHelper.SendXmlRequestsAsync(executionDetails);
 
-                // Each failure branch sends the failure email and clears the running flag itself,
-                // then still falls through to the completion lines below.
+                // Each failure branch sends the failure email, clears the running flag itself and
+                // ends the run.
                 if (executionDetails.Status.IsComplete == false)
                 {
                     executionDetails.CompletedDTG = DateTime.Now;
                     SendFailureEmailAsync(executionDetails);
                     Logger.Error("Batch Processing Failure", executionDetails.Status.Exception);
                     Status.ReportProgress(JobID, false);
+                    return;
                 }
                 else
                 {
@@ -101,6 +107,7 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
                         SendFailureEmailAsync(executionDetails);
                         Logger.Error("Batch Processing Failure", executionDetails.Status.Exception);
                         Status.ReportProgress(JobID, false);
+                        return;
                     }
                     else
                     {
@@ -155,6 +162,10 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
                 executionDetails.Status = new ExecutionStatus() { IsComplete = false, Exception = exp };
                 SendFailureEmailAsync(executionDetails);
                 Status.ReportProgress(JobID, false);
+            }
+            finally
+            {
+                jobTurn.Release();
             }
         }
 

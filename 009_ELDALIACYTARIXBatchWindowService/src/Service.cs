@@ -11,8 +11,9 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
 {
     class Service
     {
-        JobStatus jobStatus = new JobStatus();
+        JobStatus jobStatus = new JobStatus { JobStatusDetails = new List<JobStatusDetails>() };
         CancellationTokenSource _cts = new CancellationTokenSource();
+        List<FileSystemWatcher> watchers = new List<FileSystemWatcher>();
 
         public void Start()
         {
@@ -45,22 +46,27 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
                     // cancellation.
                     watcher.Created += (s, e) => { j.JobFileCreatedAsync(e.FullPath, po.CancellationToken); };
                     watcher.EnableRaisingEvents = true;
+                    watchers.Add(watcher);
                     Logger.Debug("File watch set on " + detail.FilePath + ".");
                 }
             }
             catch (Exception exp)
             {
-                // An exception here is only logged, so the service still reports as started even
-                // if some watchers were never set.
+                // An exception here is logged and passed on, so the service fails to start rather
+                // than run without some of its watchers.
                 Logger.Error("Exception in Start() method.", exp);
+                throw;
 
             }
         }
 
         public void Stop()
         {
-            // Signals cancellation, then waits about three seconds at most for running jobs; jobs
-            // still running after that are abandoned.
+            // Removes the watchers so that no new file starts a job, signals cancellation, then
+            // waits about three seconds at most for running jobs; jobs still running after that
+            // are abandoned.
+            watchers.ForEach(w => w.Dispose());
+            watchers.Clear();
             _cts.Cancel();
             #region Wait for Jobs
             int iteration = 0;

@@ -3,7 +3,9 @@ using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
 using ELDALIA.CYTARIX.Batch.Library;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
 using ELDALIA.CYTARIX.Batch.Library.Helpers;
+using ELDALIA.CYTARIX.Batch.Sqlite;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -80,6 +82,29 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             Assert.Empty(new JobMappings().GetList());
             Assert.Empty(new JobExports().GetList());
             Assert.Empty(new JobExportMappings().GetList());
+        }
+
+        [Fact]
+        public void ExportAddedOnEditIsSavedAndItsNullableNodeIDsReadBack()
+        {
+            var folder = TestEnvironment.NewFolder();
+            var job = TestEnvironment.NewJob("No export yet", Path.Combine(folder, "orders.csv"), folder, TestEnvironment.ShipmentColumns);
+            var export = job.JobExports;
+            job.JobExports = null;
+            job.SaveJob();
+
+            job.ID = new Jobs().GetList().Single().ID;
+            job.JobExports = export;
+            job.JobExportMappings[2].XmlSchemaDefinitionID = null;
+            job.SaveJob();
+
+            var saved = new BatchJob().GetJob(job.ID.Value);
+            Assert.Equal("export.csv", saved.JobExports.FileName);
+            Assert.Null(saved.JobExportMappings[2].XmlSchemaDefinitionID);
+            var mapping = saved.JobExportMappings[0];
+            Assert.Equal(job.JobExportMappings[0].XmlSchemaDefinitionID, new JobExportMappings().GetItemByID(mapping.ID).XmlSchemaDefinitionID);
+            var byID = new List<SQLiteParameter> { new SQLiteParameter("@ID", mapping.ID) };
+            Assert.Equal(mapping.XmlSchemaDefinitionID, new Database(AppSettings.SqliteDBPath).ExecuteQuery<JobExportMappings>("SELECT * FROM JobExportMappings WHERE ID=@ID", byID).Single().XmlSchemaDefinitionID);
         }
 
         [Fact]

@@ -108,23 +108,24 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             var mail = DropThroughService(job);
 
             Assert.Contains("Status:</span> Failed", mail);
-            Assert.Contains("Total Records (Successful/Failed):</span> 0", mail);
+            Assert.Contains("Total Records (Successful/Failed):</span> 1", mail);
+            Assert.Contains("Failed Records:</span> 1", mail);
         }
 
         [Fact]
-        public void RunInOrderStopsOnlyAfterMoreConsecutiveFailuresThanTheLimit()
+        public void RunInOrderStopsOnceConsecutiveFailuresReachTheLimit()
         {
             AppSettings.WriteAppSetting("MaximumConsecutiveRequestFails", "2");
 
-            var separated = Send(SavedJob(Row(0) + Row(0) + Row(1) + Row(0) + Row(0) + Row(1), runInOrder: "True"));
+            var separated = Send(SavedJob(Row(0) + Row(1) + Row(0) + Row(1) + Row(0) + Row(1), runInOrder: "True"));
             Assert.True(separated.Status.IsComplete);
             Assert.Equal(6, separated.ProcessedRecords.Count);
 
             new BatchJob().GetJob(new Jobs().GetList().Single().ID).DeleteJob();
-            var inARow = Send(SavedJob(Row(0) + Row(0) + Row(0) + Row(1), runInOrder: "True"));
+            var inARow = Send(SavedJob(Row(0) + Row(0) + Row(1) + Row(1), runInOrder: "True"));
             Assert.False(inARow.Status.IsComplete);
             Assert.Equal("2 consecutive requests have failed, processing was stopped", inARow.Status.Exception.Message);
-            Assert.Equal(3, inARow.ProcessedRecords.Count);
+            Assert.Equal(2, inARow.ProcessedRecords.Count);
         }
 
         [Fact]
@@ -143,6 +144,10 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             Assert.True(withLabel.ProcessedSuccessfully);
             Assert.Contains("<TelrinoLabelRequest>", withLabel.PlaceHolderXmlRequest);
             Assert.Contains("<TelrinoLabelResponse><Status><Code>1</Code>", withLabel.PlaceHolderXmlResponse);
+
+            job.RunInOrder = "True";
+            job.SaveJob();
+            Assert.Equal("2", XmlHelper.ConvertReponsesToExportTable(Send(job)).ExportTable.Rows[0]["StatusCode"]);
         }
 
         [Fact]
@@ -158,9 +163,14 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             Assert.Equal("Failure Status Code: Unauthorized", refused["StatusDescription"]);
 
             cytarix.Stop();
-            var unreachable = XmlHelper.ConvertReponsesToExportTable(Send(job)).ExportTable.Rows[0];
-            Assert.Equal("0", unreachable["StatusCode"]);
-            Assert.NotEmpty((string)unreachable["StatusDescription"]);
+            foreach (var runInOrder in new[] { "False", "True" })
+            {
+                job.RunInOrder = runInOrder;
+                job.SaveJob();
+                var unreachable = XmlHelper.ConvertReponsesToExportTable(Send(job)).ExportTable.Rows[0];
+                Assert.Equal("0", unreachable["StatusCode"]);
+                Assert.NotEmpty((string)unreachable["StatusDescription"]);
+            }
         }
 
         [Fact]

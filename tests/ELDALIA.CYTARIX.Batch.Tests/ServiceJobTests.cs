@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using Xunit;
 
@@ -124,6 +125,42 @@ namespace ELDALIA.CYTARIX.Batch.Tests
                     TestEnvironment.WaitFor(() => !File.Exists(job.FilePathLocation));
                 }
             });
+        }
+
+        [Fact]
+        public void FileDroppedWhileTheJobRunsIsProcessedAfterIt()
+        {
+            var job = TestEnvironment.NewJob("Busy", Path.Combine(InputFolder, "orders.csv"), ExportFolder, TestEnvironment.ShipmentColumns);
+            job.SaveJob();
+            var export = Path.Combine(ExportFolder, "export.csv");
+            void Signal(string signal) => Process.Start("kill", $"-{signal} {cytarix.Id}").WaitForExit();
+
+            TestEnvironment.WhileServiceRuns(() =>
+            {
+                // The stand-in is paused, so the first run waits for its answers.
+                Signal("STOP");
+                TestEnvironment.DropFile(job.FilePathLocation, p => File.WriteAllText(p, TestEnvironment.ShipmentCsv));
+                TestEnvironment.WaitFor(() => !File.Exists(job.FilePathLocation));
+                TestEnvironment.DropFile(job.FilePathLocation, p => File.WriteAllText(p, ThirtyShipmentsTo("US")));
+                Thread.Sleep(1000);
+                Signal("CONT");
+                TestEnvironment.WaitFor(() => File.Exists(export) && !new FileInfo(export).IsLocked() && File.ReadAllLines(export).Length == 31);
+            });
+        }
+
+        [Fact]
+        public void WatchersAreSetAtStartForEveryJobAndRemovedAtStop()
+        {
+            var job = TestEnvironment.NewJob("Stopped", Path.Combine(InputFolder, "orders.csv"), ExportFolder, TestEnvironment.ShipmentColumns);
+            job.SaveJob();
+            TestEnvironment.WhileServiceRuns(() => { });
+
+            TestEnvironment.DropFile(job.FilePathLocation, p => File.WriteAllText(p, TestEnvironment.ShipmentCsv));
+            Thread.Sleep(2000);
+            Assert.True(File.Exists(job.FilePathLocation));
+
+            TestEnvironment.NewJob("Missing folder", Path.Combine(folder, "missing", "orders.csv"), ExportFolder, TestEnvironment.ShipmentColumns).SaveJob();
+            Assert.ThrowsAny<ArgumentException>(() => TestEnvironment.WhileServiceRuns(() => { }));
         }
 
         [Theory]

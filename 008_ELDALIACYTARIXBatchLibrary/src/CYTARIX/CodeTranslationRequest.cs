@@ -24,9 +24,9 @@ namespace ELDALIA.CYTARIX.Batch.Library.CYTARIX
             if (username is null || carrierCode is null)
                 return null;
 
-            // Values go into the XML unescaped; an ampersand or angle bracket in a username or
-            // code would produce malformed XML.
-            return $"<?xml version=\"1.0\" encoding=\"utf-8\"?><TelrinoCodeTranslationRequest><UserName>{this.Username}</UserName><CustomCarrierCode>{this.CarrierCode}</CustomCarrierCode></TelrinoCodeTranslationRequest>";
+            // Values are escaped, so an ampersand or angle bracket in a username or code stays
+            // text.
+            return $"<?xml version=\"1.0\" encoding=\"utf-8\"?><TelrinoCodeTranslationRequest><UserName>{System.Security.SecurityElement.Escape(this.Username)}</UserName><CustomCarrierCode>{System.Security.SecurityElement.Escape(this.CarrierCode)}</CustomCarrierCode></TelrinoCodeTranslationRequest>";
         }
     }
 }

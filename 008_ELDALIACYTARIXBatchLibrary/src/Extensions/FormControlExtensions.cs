@@ -20,7 +20,8 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
             ToClear = source;
             timer.Enabled = true;
             timer.Interval = interval;
-            // Every call adds another Elapsed handler to the shared timer.
+            // The handler is removed before it is added, so the shared timer holds it once.
+            timer.Elapsed -= new ElapsedEventHandler(HandleClearLabelTimerElapsed);
             timer.Elapsed += new ElapsedEventHandler(HandleClearLabelTimerElapsed);
         }
 

@@ -43,7 +43,10 @@ namespace ELDALIA.CYTARIX.Batch.Library.FileProcessing
         public int Count() => LoadData().Rows.Count;
 
         public void PreviewImport(DataGrid gv)
-            => gv.ItemsSource = LoadData().AsEnumerable().Take(25).CopyToDataTable().DefaultView;
+        {
+            var data = LoadData();
+            gv.ItemsSource = (data.Rows.Count > 0 ? data.AsEnumerable().Take(25).CopyToDataTable() : data).DefaultView;
+        }
 
         public DataTable GetData() => LoadData();
 

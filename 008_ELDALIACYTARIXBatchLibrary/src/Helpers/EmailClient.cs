@@ -57,7 +57,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                 Mail.IsBodyHtml = true;
 
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine("<span style='fontweight:bold;'>The Email Server Settings are valid.");
+                sb.AppendLine("<span style='font-weight:bold;'>The Email Server Settings are valid.");
                 Mail.Body = sb.ToString();
                 //Email Port
                 SmtpServer.Port = Int32.Parse(ClientSettings.Port);
@@ -149,21 +149,21 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                     places = executionDetails.ProcessedRecords.Where(x => x.PlaceHolderRequested).Count();
                 }
 
-                // Status is "Failed" only when no records were processed; a run where every record
-                // failed still reports "Complete".
-                string status = totalProcessed > 0 ? "Complete" : "Failed";
+                // Status is "Failed" when no records were processed or the run was stopped; a run
+                // where every record failed still reports "Complete".
+                string status = totalProcessed > 0 && executionDetails.Status.IsComplete ? "Complete" : "Failed";
 
-                sb.AppendLine($"<span style='fontweight:bold;'>Job Name:</span> {executionDetails.BatchJob.JobName}<br/>");
+                sb.AppendLine($"<span style='font-weight:bold;'>Job Name:</span> {executionDetails.BatchJob.JobName}<br/>");
                 sb.AppendLine($"<br/>");
-                sb.AppendLine($"<span style='fontweight:bold;'>Status:</span> {status}<br/>");
+                sb.AppendLine($"<span style='font-weight:bold;'>Status:</span> {status}<br/>");
                 sb.AppendLine($"<br/>");
-                sb.AppendLine($"<span style='fontweight:bold;'>Time Started (local):</span> {executionDetails.StartedDTG.ToLocalTime()}<br/>");
-                sb.AppendLine($"<span style='fontweight:bold;'>Time Stopped (local):</span> {executionDetails.CompletedDTG.ToLocalTime()}<br/>");
+                sb.AppendLine($"<span style='font-weight:bold;'>Time Started (local):</span> {executionDetails.StartedDTG.ToLocalTime()}<br/>");
+                sb.AppendLine($"<span style='font-weight:bold;'>Time Stopped (local):</span> {executionDetails.CompletedDTG.ToLocalTime()}<br/>");
                 sb.AppendLine($"<br/>");
-                sb.AppendLine($"<span style='fontweight:bold;'>Total Records (Successful/Failed):</span> {totalProcessed}<br/>");
-                sb.AppendLine($"<span style='fontweight:bold;'>Successful Records:</span> {totalSuccessful}<br/>");
-                sb.AppendLine($"<span style='fontweight:bold;'>Failed Records:</span> {totalFailed}<br/>");
-                sb.AppendLine($"<span style='fontweight:bold;'>Total PlaceHolders Requested:</span> {places}<br/>");
+                sb.AppendLine($"<span style='font-weight:bold;'>Total Records (Successful/Failed):</span> {totalProcessed}<br/>");
+                sb.AppendLine($"<span style='font-weight:bold;'>Successful Records:</span> {totalSuccessful}<br/>");
+                sb.AppendLine($"<span style='font-weight:bold;'>Failed Records:</span> {totalFailed}<br/>");
+                sb.AppendLine($"<span style='font-weight:bold;'>Total PlaceHolders Requested:</span> {places}<br/>");
                 mail.Body = sb.ToString();
 
                 //Email Port

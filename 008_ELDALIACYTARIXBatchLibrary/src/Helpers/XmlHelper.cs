@@ -198,7 +198,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
 
         /// <summary>
         /// Sends requests in source order and stops early when the user cancels or when failures
-        /// exceed the limit. A limit of 0 or less disables the failure check.
+        /// in a row reach the limit. A limit of 0 or less disables the failure check.
         /// </summary>
         private static async Task<ExecutionDetails> ProcessRequestSingleThreadedAsync(CytarixClient cytarixClient, ExecutionDetails executionDetails)
         {
@@ -218,9 +218,9 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                 {
                     executionDetails.ProgressUpdater?.Invoke($"Processing XML Request {rowIndex} of {totalRecords} - Sending Request");
 
-                    // The check is "greater than", so with a limit of 3 processing stops before
-                    // the fifth request, after four counted failures.
-                    if (maximumConsecutivelRequestFails > 0 && failureCount > maximumConsecutivelRequestFails)
+                    // With a limit of 3, processing stops before the fourth request once three
+                    // requests in a row have failed.
+                    if (maximumConsecutivelRequestFails > 0 && failureCount >= maximumConsecutivelRequestFails)
                     {
                         executionDetails.ProcessedRecords = processedRecords;
                         executionDetails.Status = new ExecutionStatus { IsComplete = false, Exception = new Exception($"{maximumConsecutivelRequestFails.ToString().Trim()} consecutive requests have failed, processing was stopped") };
@@ -250,7 +250,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                                 processedRecords.Add(new ProcessedRecord
                                 {
                                     ProcessedSuccessfully = record.ProcessedSuccessfully,
-                                    PlaceHolderRequested = false,
+                                    PlaceHolderRequested = record.PlaceHolderRequested,
                                     DataSourceIndex = rowIndex,
                                     FailedReason = new Exception($"Failure Reason: {record.FailedReason} "),
                                     XmlRequest = request,
@@ -281,6 +281,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                     catch (Exception ex)
                     {
                         failureCount++;
+                        processedRecords.Add(new ProcessedRecord { ProcessedSuccessfully = false, PlaceHolderRequested = false, DataSourceIndex = rowIndex, FailedReason = ex, XmlRequest = request, XmlResponse = null });
                         executionDetails.ProcessedRecords = processedRecords;
                         executionDetails.Status = new ExecutionStatus { IsComplete = false, Exception = ex };
                     }

@@ -54,17 +54,16 @@ namespace ELDALIA.CYTARIX.Batch.Library.JobsRepoistory
                     new SQLiteParameter() { ParameterName="@FileType", Value=source.FileType , DbType= System.Data.DbType.String },
                 };
                 sqliteConnection.ExecuteNonQuery(sqlUpdateExistingFile, paramsUpdateExistingFile);
-                // The old fixed-width columns are deleted only when the job is still delimited
-                // with the fixed-width delimiter. If the job switches to another format, the
-                // previous column rows stay stored.
+                // The old fixed-width columns are always deleted, and new ones are written only
+                // when the job is still delimited with the fixed-width delimiter.
+                string sqlDeleteFWC = "DELETE FROM JobFixedWidthColumns WHERE JobID=@JobID";
+                List<SQLiteParameter> sqlDeleteFWCParams = new List<SQLiteParameter>
+                {
+                    new SQLiteParameter() { DbType=System.Data.DbType.Int32, ParameterName="@JobID", Value=existingJobID }
+                };
+                sqliteConnection.ExecuteNonQuery(sqlDeleteFWC, sqlDeleteFWCParams);
                 if (source.FileTypeID == new JobFileTypes().GetDelimitedType().ID && source.FileDelimitorID == new JobFileTypeDelimitors().GetFixedWidthDelimitor().ID)
                 {
-                    string sqlDeleteFWC = "DELETE FROM JobFixedWidthColumns WHERE JobID=@JobID";
-                    List<SQLiteParameter> sqlDeleteFWCParams = new List<SQLiteParameter>
-                    {
-                        new SQLiteParameter() { DbType=System.Data.DbType.Int32, ParameterName="@JobID", Value=existingJobID }
-                    };
-                    sqliteConnection.ExecuteNonQuery(sqlDeleteFWC, sqlDeleteFWCParams);
                     foreach (var column in source.FixedWidthColumnDefinitions)
                     {
                         string sqlColumns = "INSERT INTO JobFixedWidthColumns (JobID,ColumnName,Width) VALUES (@JobID,@ColumnName,@Width)";
@@ -103,9 +102,8 @@ namespace ELDALIA.CYTARIX.Batch.Library.JobsRepoistory
                 if (source.JobExports != null)
                 {
                     // Looks up the currently stored export row for this job. If the job had no
-                    // export before, FirstOrDefault returns null and reading .ID throws, so this
-                    // path only works when an export already exists.
-                    int exportid = new JobExports().GetList().Where(x => x.JobID == existingJobID).FirstOrDefault().ID;
+                    // export before, the ID is 0 and there are no old mappings to delete.
+                    int exportid = new JobExports().GetList().Where(x => x.JobID == existingJobID).FirstOrDefault()?.ID ?? 0;
                     // The old mappings are deleted by the old export ID before the export row is
                     // replaced, because the new row gets a different ID.
                     string sqlDeleteExportMappings = "DELETE FROM JobExportMappings WHERE JobExportID = @JobExportID";
