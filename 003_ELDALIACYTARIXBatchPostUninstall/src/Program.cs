@@ -60,9 +60,9 @@ namespace ELDALIA.CYTARIX.Batch.PostUninstallActions
                 // (Mono), so the service finds its own assemblies beside it.
                 uninstallProcess.StartInfo.FileName = Path.Combine(installDir, "PB.CYTARIX.Batch.WindowService.exe");
                 uninstallProcess.StartInfo.Arguments = "uninstall";
-                // With UseShellExecute false the "runas" verb is not applied, so the child process
-                // gets this helper's own rights.
-                uninstallProcess.StartInfo.UseShellExecute = false;
+                // The "runas" verb is applied only through the shell, so the child process asks
+                // for administrator rights.
+                uninstallProcess.StartInfo.UseShellExecute = true;
                 uninstallProcess.StartInfo.CreateNoWindow = false;
                 uninstallProcess.StartInfo.RedirectStandardOutput = false;
                 uninstallProcess.StartInfo.Verb = "runas";

@@ -21,6 +21,7 @@ namespace ELDALIA.CYTARIX.Batch.Data.Models
             set
             {
                 singleInstance = value;
+                OnPropertyChanged();
             }
         }
 

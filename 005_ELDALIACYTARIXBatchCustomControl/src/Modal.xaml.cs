@@ -84,6 +84,8 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
         {
             toasterTimer.Stop();
             ToasterClose();
+            // Removes the click-to-close handler that ConfigureToaster adds on every show.
+            ToasterContentContainer.RemoveHandler(MouseLeftButtonDownEvent, new RoutedEventHandler(ToasterCloseHandler));
         }
 
         /// <summary>
@@ -317,11 +319,14 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
         {
            // Invoke blocks the timer thread until the UI thread has hidden the toaster. Without
            // marshalling, WPF would throw a cross-thread access exception.
+           // Only the current toaster's timer hides it, so a late tick of an earlier timer leaves a
+           // newly shown toaster alone.
            Application.Current.Dispatcher.Invoke(() =>
             {
-                this.ToasterContentContainer.Visibility = Visibility.Hidden;
+                if (sender == toasterTimer)
+                    this.ToasterContentContainer.Visibility = Visibility.Hidden;
             });
-            toasterTimer.Stop();
+            ((System.Timers.Timer)sender).Stop();
         }
 
         public void ModalClose()
@@ -365,8 +370,9 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
         }
 
         /// <summary>
-        /// The surface is closed and reset before any callback runs, so a callback can safely call
-        /// Show for a follow-up message. success true runs OkCallback. cancel true runs
+        /// The surface is closed and reset before any callback runs, and the callbacks are taken
+        /// from the settings of this show, so a callback can safely call Show for a follow-up
+        /// message. success true runs OkCallback. cancel true runs
         /// CancelCallback. success false runs FailureCallback, so a cancel passed with success
         /// false runs both the cancel and the failure callbacks.
         /// </summary>
@@ -374,7 +380,8 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
         {
            // This reads the settings from the last Show, so calling it before any Show
            // dereferences null.
-           if(_modalSettings.IsToaster)
+           var modalSettings = _modalSettings;
+           if(modalSettings.IsToaster)
             { 
                 ToasterClose();
                 ResetToaster();
@@ -386,19 +393,19 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             }
            
 
-            if(_modalSettings.OkCallback != null & success)
+            if(modalSettings.OkCallback != null & success)
             {
-                _modalSettings.OkCallback();
+                modalSettings.OkCallback();
             }
 
-            if(_modalSettings.CancelCallback != null & cancel)
+            if(modalSettings.CancelCallback != null & cancel)
             {
-                _modalSettings.CancelCallback();
+                modalSettings.CancelCallback();
             }
 
-            if(_modalSettings.FailureCallback != null && !success)
+            if(modalSettings.FailureCallback != null && !success)
             {
-                _modalSettings.FailureCallback();
+                modalSettings.FailureCallback();
             }
         }
 

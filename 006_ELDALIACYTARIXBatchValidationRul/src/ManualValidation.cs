@@ -19,12 +19,12 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
 
         public static void MarkInvalid(FrameworkElement element, Label errLabel, string errorContent)
         {
-            // OneWayToSource to the element's own Tag keeps the dummy binding from pushing any
-            // value into the element.
+            // OneWay from the element's own Tag keeps the dummy binding from pushing any value
+            // into the element.
             var binding = new Binding("Tag")
             {
                 Source = element,
-                Mode = BindingMode.OneWayToSource
+                Mode = BindingMode.OneWay
             };
             BindingOperations.SetBinding(element, DummyProperty, binding);
             var expr = element.GetBindingExpression(DummyProperty);

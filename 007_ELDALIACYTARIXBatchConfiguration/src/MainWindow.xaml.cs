@@ -3,6 +3,7 @@ using ELDALIA.CYTARIX.Batch.Library;
 using ELDALIA.CYTARIX.Batch.Library.Nav;
 using ELDALIA.CYTARIX.Batch.Sqlite;
 using System;
+using System.Data.SQLite;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -30,8 +31,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration
             // read this window's Modal, Spinner and MsgPass.
             ContentFrame.Content = new MainMenu();
             Username.Text = AppSettings.WindowsUserName;
-            // Only an IOException from opening the database is ignored; any other exception from
-            // here escapes the constructor.
+            // A database that cannot be opened or read, for example because it is locked, is
+            // reported in the modal; any other exception from here escapes the constructor.
             try
             {
                 using (var sqliteDb = new Database(AppSettings.SqliteDBPath))
@@ -43,16 +44,17 @@ namespace ELDALIA.CYTARIX.Batch.Configuration
                         string sqlApi = "SELECT URL,Username,ApiKey FROM CytarixApiSettings WHERE ID = 1";
                         sqliteDb.ExecuteNonQuery(sqlApi);
                     }
-                    catch
+                    catch (SQLiteException ex) when (ex.ResultCode == SQLiteErrorCode.Error)
                     {
-                        // Any failure of the probe, of any kind, recreates the whole database.
+                        // Only a missing table or column recreates the whole database; a locked or
+                        // unreadable file is reported below.
                         sqliteDb.RecreateDB();
                     }
                 }
             }
-            catch (System.IO.IOException e)
+            catch (Exception e) when (e is System.IO.IOException || e is SQLiteException)
             {
-
+                Modal.Show(Modals.Error(e.Message));
             }
 
         }

@@ -27,7 +27,7 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules.TenantApiSettings
         {
             if (value.IsNotNullorEmpty())
             {
-                const string regex = "http?[s]?:\\/\\/[a-zA-Z]*.+?";
+                const string regex = "^https?:\\/\\/[a-zA-Z]*.+?";
                 if (Regex.Match(value.ToString(), regex, RegexOptions.IgnoreCase).Success)
                     return ValidationResult.ValidResult;
                 return new ValidationResult(false, ErrorMessage);

@@ -54,9 +54,14 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
             using (var db = new Database(AppSettings.SqliteDBPath))
             {
                 // The row is read again by ID so that a job deleted since the list loaded is not
-                // shown from the stale combo item. If no row is found, selectedJob may end up
-                // null, and the reads below assume it is not.
+                // shown from the stale combo item. With no row the read gives an empty Jobs (ID
+                // 0), and the selection is cleared, which hides the details above.
                 selectedJob = db.ExecuteQuerySingleResult<Jobs>($"SELECT * FROM Jobs WHERE ID={BatchJobID}");
+            }
+            if (selectedJob.ID == 0)
+            {
+                cboxJobs.SelectedIndex = -1;
+                return;
             }
 
             var selectedJobFile = new JobFiles();
@@ -87,9 +92,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
             lblHasHeader.Content = selectedJobFile.HasColumnHeaders == 1 ? "True" : "False";
             lblFilePath.Content = selectedJobFile.FilePath;
             lblFileType.Content = selectedJobFile.FileType;
-            // Excel files have no delimiter, so the delimiter rows are hidden. Visibility is only
-            // ever set to Collapsed and is not reset here, so a row hidden for one job stays
-            // hidden for a job selected later.
+            // Excel files have no delimiter, so the delimiter rows are hidden; other files show
+            // them again after an earlier job hid them.
             if(selectedJobFile.FileTypeID==new JobFileTypes().GetExcelType().ID) {
                 lblDelimitor.Visibility = Visibility.Collapsed;
                 lblOther.Visibility= Visibility.Collapsed; ;
@@ -98,9 +102,13 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
             }
             else
             {
+                lblDelimitor.Visibility = Visibility.Visible;
+                lblDelimitorTitle.Visibility = Visibility.Visible;
                 lblDelimitor.Content = selectedJobFile.FileDelimitor;
                 // The custom delimiter text is shown only when the delimiter is the "Other" entry.
                 if(selectedJobFile.FileDelimitorID==new JobFileTypeDelimitors().GetOtherDelimitor().ID)                {
+                    lblOther.Visibility = Visibility.Visible;
+                    lblOtherTitle.Visibility = Visibility.Visible;
                     lblOther.Content = selectedJobFile.OtherDelimitor;
                 }
                 else
@@ -223,15 +231,15 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
 
                     Logger.Debug("Sending XML Request Documents to CYTARIX for processing");
                     executionDetails = await XmlHelper.SendXmlRequestsAsync(executionDetails);
-                    // When sending fails, the failure email is fired without being awaited.
-                    // Control then drops through to the common completion code below, which
-                    // reports 100 percent again with "Batch Importing Completed".
+                    // When sending fails, the failure email is fired without being awaited and the
+                    // run ends here, before the completion code below.
                     if (!executionDetails.Status.IsComplete)
                     {
                         executionDetails.CompletedDTG = DateTime.Now;
                         SendFailureEmailAsync(executionDetails);
                         ProgressBarCrtl.ReportProgress("Batch Job Failed", 100, true);
                         Logger.Error("Batch Processing Failure", executionDetails.Status.Exception);
+                        return executionDetails;
                     }
                     else
                     {

@@ -55,6 +55,11 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
 
     private void btnUpdateExportCol_Click(object sender, RoutedEventArgs e) {
       if (formValid()) {
+        // A new name that another mapping already has is refused before the old entry is removed.
+        if (txtCoumnName.Text.ToUpper() != colDefToModify.ColumnName.ToUpper() && jobExportMappings.Any(x => x.ColumnName.ToUpper() == txtCoumnName.Text.ToUpper())) {
+          Modal.Show(Modals.ErrorToaster("Column Name already exists within the mapping"));
+          return;
+        }
         CytarixXmlSchemaDefinition selectedXmlMapping = (CytarixXmlSchemaDefinition)cboxMappedValue.SelectedItem;
         // Rows are matched to stored mappings by column name, ignoring case, because the grid row
         // has no ID. Column names are kept unique the same way, so at most one mapping matches.

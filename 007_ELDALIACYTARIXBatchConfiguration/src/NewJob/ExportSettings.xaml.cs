@@ -137,10 +137,10 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 txtFileName.ShowInvalidControlMessage(txtReqVal.ErrorContent);
             }
 
-            // The extension is added before isGood is checked, so it is added even when validation
-            // fails. A name like "report" becomes "report.csv"; CSV wins when both CSV and XML are
-            // "true".
-            if (string.IsNullOrWhiteSpace(System.IO.Path.GetExtension(txtFileName.Text)))
+            // The extension is added to a name that passed its required check, even when another
+            // field fails. A name like "report" becomes "report.csv"; CSV wins when both CSV and
+            // XML are "true".
+            if (txtReqVal.IsValid && string.IsNullOrWhiteSpace(System.IO.Path.GetExtension(txtFileName.Text)))
             {
                 // The flags are stored as strings and compared without regard to case. A null flag
                 // throws here.

@@ -45,7 +45,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             // error or white background set below.
             ColumnDefs.SelectedIndex = -1;
             var isValid = true;
-            var width = ColumnDefs.ItemsSource;
+            // Before the first column is added the grid has no ItemsSource yet.
+            var width = ColumnDefs.ItemsSource ?? ExistingColDefs;
             int i = 0;
             foreach (object item in width)
             {

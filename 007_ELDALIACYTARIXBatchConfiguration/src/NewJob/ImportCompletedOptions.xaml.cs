@@ -276,6 +276,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 }
 
                 batchJob.JobExports.ExportXMls = ckbExportXml.IsChecked == null ? "False" : ckbExportXml.IsChecked.Value ? "True" : "False";
+                // Without XML exports a saved grouping node no longer applies.
+                if (batchJob.JobExports.ExportXMls == "False")
+                    batchJob.JobExports.ExportXMlGroupingColumn = null;
                 batchJob.JobExports.NotificationEmails = txtEmailAddresses.Text;
             }
         }

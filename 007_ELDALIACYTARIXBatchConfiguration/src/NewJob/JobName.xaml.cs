@@ -187,10 +187,13 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
 
             if (formIsValid)
             {
-                batchJob.CreatedBy = AppSettings.WindowsUserName;
-                // The creation time is stored as a culture-dependent string from
-                // DateTime.Now.ToString().
-                batchJob.CreatedDTG = DateTime.Now.ToString();
+                // Only a new job gets its creator and creation time, stored as a culture-dependent
+                // string from DateTime.Now.ToString(); an edited job keeps both.
+                if (batchJob.ID == null)
+                {
+                    batchJob.CreatedBy = AppSettings.WindowsUserName;
+                    batchJob.CreatedDTG = DateTime.Now.ToString();
+                }
                 batchJob.RunInOrder = ckbProcessInOrder.IsChecked == true ? "True" : "False";
                 batchJob.HasHeaders = ckbHadHeaders.IsChecked == true ? 1 : 0;
                 batchJob.FilePathLocation = fileFolderBrowser.GetControlValue(true);

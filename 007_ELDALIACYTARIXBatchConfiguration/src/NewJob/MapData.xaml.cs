@@ -76,6 +76,13 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
         {
             bool formIsValid = true;
 
+            // Without a request type the tree holds no nodes to check or save.
+            if (cboxRequestType.SelectedIndex < 0)
+            {
+                Modal.Show(Modals.Error("No Request Type has been selected."));
+                return;
+            }
+
             // Each required node that has no mapped value fails the form. The error modal is shown
             // once for each missing node, not once in total.
             foreach (GroupedResult<XmlNodeDefinition> items in tvMappedNodes.ItemsSource)
@@ -149,8 +156,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
         private void cboxRequestType_Loaded(object sender, RoutedEventArgs e)
         {
             // When editing, the schema is taken from the first saved mapping. All saved pairs are
-            // assumed to share one SchemaID. An empty list would fail on FirstOrDefault.
-            if(batchJob.MappedNodesWithValue != null)
+            // assumed to share one SchemaID. An empty list selects no schema.
+            if(batchJob.MappedNodesWithValue != null && batchJob.MappedNodesWithValue.Any())
             {
                 List<MappedXmlNodes> pairs = batchJob.MappedNodesWithValue;
                 var schema = new CytarixXmlSchemas().GetItemByID(pairs.FirstOrDefault().SchemaID);
@@ -169,7 +176,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
 
         private void tvMappedNodes_Loaded(object sender, RoutedEventArgs e)
         {
-            if (batchJob.MappedNodesWithValue != null)
+            if (batchJob.MappedNodesWithValue != null && batchJob.MappedNodesWithValue.Any())
             {
                 List<MappedXmlNodes> pairs = batchJob.MappedNodesWithValue;
                 foreach (GroupedResult<XmlNodeDefinition> group in tvMappedNodes.ItemsSource)

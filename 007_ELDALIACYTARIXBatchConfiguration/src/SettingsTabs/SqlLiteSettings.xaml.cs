@@ -59,9 +59,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 {
                     fileFolderBrowser.SetControlValue(Path.Combine(localAppData, subFolderInLocalAppData), false);
                 }
-                else if (File.Exists(System.IO.Path.Combine(localAppData, appData)))
+                else if (File.Exists(System.IO.Path.Combine(appData, subFolderInLocalAppData)))
                 {
-                    fileFolderBrowser.SetControlValue(Path.Combine(localAppData, appData), false);
+                    fileFolderBrowser.SetControlValue(Path.Combine(appData, subFolderInLocalAppData), false);
                 }
                 else if (File.Exists(AppContext.BaseDirectory + $@"Sqlite\CytarixBatchDB.sqlite"))
                 {

@@ -106,6 +106,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
 
                 //clear any error messages
                 FormVaildation.ClearInvalidControlMessage(TenantUrl);
+                FormVaildation.ClearInvalidControlMessage(Username);
+                FormVaildation.ClearInvalidControlMessage(ApiKey);
 
                 //Hide Spinner
                 Spinner.ReportProgress("Processing", IntExtensions.DivideBy(6, 6), true);
