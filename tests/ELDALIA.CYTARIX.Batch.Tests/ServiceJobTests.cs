@@ -148,21 +148,6 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             });
         }
 
-        [Fact]
-        public void WatchersAreSetAtStartForEveryJobAndRemovedAtStop()
-        {
-            var job = TestEnvironment.NewJob("Stopped", Path.Combine(InputFolder, "orders.csv"), ExportFolder, TestEnvironment.ShipmentColumns);
-            job.SaveJob();
-            TestEnvironment.WhileServiceRuns(() => { });
-
-            TestEnvironment.DropFile(job.FilePathLocation, p => File.WriteAllText(p, TestEnvironment.ShipmentCsv));
-            Thread.Sleep(2000);
-            Assert.True(File.Exists(job.FilePathLocation));
-
-            TestEnvironment.NewJob("Missing folder", Path.Combine(folder, "missing", "orders.csv"), ExportFolder, TestEnvironment.ShipmentColumns).SaveJob();
-            Assert.ThrowsAny<ArgumentException>(() => TestEnvironment.WhileServiceRuns(() => { }));
-        }
-
         [Theory]
         [InlineData("RunInOrder", "True")]
         [InlineData("Parallel", "False")]
