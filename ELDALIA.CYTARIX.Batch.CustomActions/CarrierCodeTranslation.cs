@@ -5,7 +5,6 @@ using ELDALIA.CYTARIX.Batch.Library;
 using ELDALIA.CYTARIX.Batch.Library.Extensions;
 using ELDALIA.CYTARIX.Batch.Library.Helpers;
 using ELDALIA.CYTARIX.Batch.Library.CYTARIX;
-using System.Collections.Generic;
 using System.Data;
 using System.Xml;
 
@@ -31,9 +30,6 @@ namespace ELDALIA.CYTARIX.Batch.CustomActions
                 carrierCode = CurrentNodeMappings.Value;
             }
 
-            // newNodes is filled but never returned; only XmlRequestDoc leaves this method.
-            var newNodes = new List<XmlNode>();
-
             // When neither source applies, carrierCode stays null and the request document is
             // returned unchanged.
             if (carrierCode != null)
@@ -43,33 +39,29 @@ namespace ELDALIA.CYTARIX.Batch.CustomActions
 
                 // Blocks on the async call with .Result; a failed task surfaces as an
                 // AggregateException here.
-                var responseCode = client.XmlServiceAsync(codeTranslationRequest.GetXmlRequest()).Result;
+                var response = client.XmlServiceAsync(codeTranslationRequest.GetXmlRequest()).Result;
 
-                if (responseCode.Successful)
+                if (response.Successful)
                 {
 
                     var doc = new XmlDocument();
-                    doc.LoadXml(responseCode.Content);
+                    doc.LoadXml(response.Content);
 
                     // Each target node is obtained through makeXPath before its text is set; a
                     // response lacking any of these elements throws on InnerText.
                     XmlNode carrierNode = XmlHelper.makeXPath(XmlRequestDoc, "//*/Carrier");
                     carrierNode.InnerText = doc.SelectSingleNode("//TelrinoCodeTranslationResponse/Carrier").InnerText;
-                    newNodes.Add(carrierNode);
 
                     XmlNode serviceTypeNode = XmlHelper.makeXPath(XmlRequestDoc, "//*/ServiceType");
                     serviceTypeNode.InnerText = doc.SelectSingleNode("//TelrinoCodeTranslationResponse/ServiceType").InnerText;
-                    newNodes.Add(serviceTypeNode);
 
                     XmlNode packageTypeNode = XmlHelper.makeXPath(XmlRequestDoc, "//*/Packages/Package/PackageType");
                     packageTypeNode.InnerText = doc.SelectSingleNode("//TelrinoCodeTranslationResponse/PackageType").InnerText;
-                    newNodes.Add(packageTypeNode);
 
                     XmlNode payerTypeNode = XmlHelper.makeXPath(XmlRequestDoc, "//*/Billing/PayerType");
                     var payerTypeValue = doc.SelectSingleNode("//TelrinoCodeTranslationResponse/BillingPayerType").InnerText;
                     // An empty or missing payer type in the response falls back to "1".
                     payerTypeNode.InnerText = payerTypeValue.IsNotNullorEmpty() ? payerTypeValue : "1";
-                    newNodes.Add(doc);
                 }
             }
 
