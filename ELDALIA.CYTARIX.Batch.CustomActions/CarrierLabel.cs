@@ -16,15 +16,15 @@ namespace ELDALIA.CYTARIX.Batch.CustomActions
             // untouched.
             if (schemaDefinition.XPath == "~ELDALIA.CYTARIX.Batch.CustomActions.CarrierLabel")
             {
-                foreach (XmlNode type in XmlResponseDoc.SelectNodes("//*/Packages/Package/Labels/Output"))
+                foreach (XmlNode output in XmlResponseDoc.SelectNodes("//*/Packages/Package/Labels/Output"))
                 {
                     // Only outputs of type "1" are considered; if several match, the last one
                     // processed decides LabelGuid.
-                    if (type.SelectSingleNode("Type").InnerText == "1")
+                    if (output.SelectSingleNode("Type").InnerText == "1")
                     {
-                        if (type.SelectSingleNode("Guid") != null)
+                        if (output.SelectSingleNode("Guid") != null)
                         {
-                            DataSourceRow["LabelGuid"] = type.SelectSingleNode("Guid").InnerText;
+                            DataSourceRow["LabelGuid"] = output.SelectSingleNode("Guid").InnerText;
                         }
                         else
                         {
