@@ -113,11 +113,10 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                                     var columnName = reader.GetName(i);
                                     if (prop.Name == columnName)
                                     {
-                                        var propInfo = item.GetType().GetProperty(prop.Name);
                                         // Every value goes through its string form before
                                         // conversion. The target type must therefore parse that
                                         // text under the current culture, for example "12" to int.
-                                        propInfo.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), propInfo.PropertyType), null);
+                                        prop.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), prop.PropertyType), null);
                                     }
                                 }
                             }
@@ -165,8 +164,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                                     var columnName = reader.GetName(i);
                                     if (prop.Name == columnName)
                                     {
-                                        var propInfo = item.GetType().GetProperty(prop.Name);
-                                        propInfo.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), propInfo.PropertyType), null);
+                                        prop.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), prop.PropertyType), null);
                                     }
                                 }
                             }
@@ -210,18 +208,17 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                                     var columnName = reader.GetName(i);
                                     if (prop.Name == columnName)
                                     {
-                                        var propInfo = item.GetType().GetProperty(prop.Name);
                                         var value = reader[prop.Name].ToString();
 
                                         // Check if property is Nullable int
-                                        if (propInfo.PropertyType == typeof(int?))       
+                                        if (prop.PropertyType == typeof(int?))       
                                         {
                                             // Convert Int Nullable Values
-                                            propInfo.SetValue(item, value == "" ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(propInfo.PropertyType)), null);
+                                            prop.SetValue(item, value == "" ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(prop.PropertyType)), null);
                                         }
                                         else
                                         {
-                                            propInfo.SetValue(item, ConvertColumnText(value, propInfo.PropertyType), null);
+                                            prop.SetValue(item, ConvertColumnText(value, prop.PropertyType), null);
                                         }
                                     }
                                 }
@@ -272,8 +269,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                                     var columnName = reader.GetName(i);
                                     if (prop.Name == columnName)
                                     {
-                                        var propInfo = item.GetType().GetProperty(prop.Name);
-                                        propInfo.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), propInfo.PropertyType), null);
+                                        prop.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), prop.PropertyType), null);
                                     }
                                 }
                             }
