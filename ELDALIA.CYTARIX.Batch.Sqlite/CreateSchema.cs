@@ -19,10 +19,10 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
         public CreateSchema(SQLiteConnection dbConn)
         {
             DBconn = dbConn;
-            CreateObjects(GetObjectCreateStatments());
+            CreateObjects(GetObjectCreateStatements());
             new PopulateDefaultData(DBconn);
         }
-        private List<string> GetObjectCreateStatments()
+        private List<string> GetObjectCreateStatements()
         {
             //This is where we create all our sql statments to create the tables, all in the one List<string>
             List<string> sqlcreateDb = new List<string>();

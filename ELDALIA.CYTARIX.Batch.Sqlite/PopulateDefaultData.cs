@@ -26,8 +26,8 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
             // definition inserts hard-code SchemaID 1 for request rows and 2 for response rows.
             // Those IDs only match if the request schema is the first row and the response schema
             // the second in an empty CytarixXmlSchemas table.
-            JobFileTyes();
-            JobFileTyeDelimitors();
+            JobFileTypes();
+            JobFileTypeDelimitors();
             // Inserts the request header first and the response header second, which produces the
             // IDs 1 and 2 used below.
             CytarixXmlSchemas();
@@ -58,7 +58,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
         /// Seeds one row per delimiter option, in list order. The values are stored as plain
         /// labels, such as "TAB", rather than the delimiter characters.
         /// </summary>
-        private void JobFileTyeDelimitors()
+        private void JobFileTypeDelimitors()
         {
             List<string> jobFileTypeDelimitors = new List<string>
             {
@@ -89,7 +89,7 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
         /// <summary>
         /// Seeds the accepted import file kinds, one row each.
         /// </summary>
-        private void JobFileTyes()
+        private void JobFileTypes()
         {
             List<string> jobFileTypes = new List<string>
             {
