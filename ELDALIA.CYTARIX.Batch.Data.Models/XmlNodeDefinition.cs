@@ -102,7 +102,7 @@ namespace ELDALIA.CYTARIX.Batch.Data.Models
         {
             get
             {
-                 return this.required.ToUpper()== "TRUE" ? true: false;
+                 return this.required.ToUpper() == "TRUE";
             }
         }
 
@@ -179,7 +179,7 @@ namespace ELDALIA.CYTARIX.Batch.Data.Models
         {
             get
             {
-                return this.isFileImportData.ToUpper() == "TRUE" ? true : false;
+                return this.isFileImportData.ToUpper() == "TRUE";
             }
         }
 

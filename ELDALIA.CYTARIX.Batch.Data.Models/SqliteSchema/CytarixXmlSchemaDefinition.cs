@@ -111,7 +111,7 @@ namespace ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema
             {
                 if (this.hidden != null)
                 {
-                    return this.hidden.ToUpper() == "TRUE" ? true : false;
+                    return this.hidden.ToUpper() == "TRUE";
                 }
                 return false;
             }
@@ -133,7 +133,7 @@ namespace ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema
             {
                 if (this.required != null)
                 {
-                    return this.required.ToUpper() == "TRUE" ? true : false;
+                    return this.required.ToUpper() == "TRUE";
                 }
                 return false;
             }

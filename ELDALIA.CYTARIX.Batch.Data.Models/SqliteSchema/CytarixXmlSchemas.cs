@@ -51,7 +51,7 @@ namespace ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema
             {
                 try
                 {
-                    return this.enabled.ToUpper() == "TRUE" ? true : false;
+                    return this.enabled.ToUpper() == "TRUE";
                 }
                 catch
                 {
