@@ -106,7 +106,7 @@ namespace ELDALIA.CYTARIX.Batch.Data.Models
             }
         }
 
-        public string MappingVaule { get; set; }        
+        public string MappingValue { get; set; }        
         public string Hidden { get; set; }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.Mappings
                         {
                             if (node.ID == mapping.CytarixXmlNodeID)
                             {
-                                node.MappingVaule = mapping.Value;
+                                node.MappingValue = mapping.Value;
                             }
                         }
                     }

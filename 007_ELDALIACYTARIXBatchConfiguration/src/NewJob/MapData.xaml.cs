@@ -91,7 +91,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 {
                     if (nodeItem.RequiredBool)
                     {
-                        if (!nodeItem.MappingVaule.IsNotNullorEmpty())
+                        if (!nodeItem.MappingValue.IsNotNullorEmpty())
                         {
                             formIsValid = false;
 
@@ -112,14 +112,14 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                     {
                         // A mapped value counts as file data only when it matches an import column
                         // name exactly. Any other value is stored as a literal.
-                        if (item.MappingVaule.IsNotNullorEmpty())
+                        if (item.MappingValue.IsNotNullorEmpty())
                         {
-                            ImportColumnNames importMatch = item.ImportColumnNames.Where(x => x.Name == item.MappingVaule).FirstOrDefault();
+                            ImportColumnNames importMatch = item.ImportColumnNames.Where(x => x.Name == item.MappingValue).FirstOrDefault();
                             pairs.Add(new MappedXmlNodes()
                             {
                                 SchemaID = currentSchemaSelected.ID,
                                 CytarixXmlNodeID = item.ID,
-                                Value = item.MappingVaule,
+                                Value = item.MappingValue,
                                 IsFileImportData = importMatch != null ? "True" : "False"
                             });
                         }
@@ -129,7 +129,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                             {
                                 SchemaID = currentSchemaSelected.ID,
                                 CytarixXmlNodeID = item.ID,
-                                Value = item.MappingVaule,
+                                Value = item.MappingValue,
                                 IsFileImportData = "False"
                             });
                         }
@@ -189,7 +189,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                         {
                             if (item.ID == mappedItem.CytarixXmlNodeID)
                             {
-                                item.MappingVaule = mappedItem.Value;
+                                item.MappingValue = mappedItem.Value;
                             }
                         }
                     }
