@@ -66,13 +66,13 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
 
             // Non-toaster Page settings host a Page in the frame. Every other type shows a message
             // with an icon instead.
-            if (!modalSettings.IsToaster && modalSettings.IsModalTypeOf == StaticTypes.ModalType.Page)
+            if (!modalSettings.IsToaster && modalSettings.ModalType == StaticTypes.ModalType.Page)
             {
                 ConfigureModal(modalSettings);
                 ModalContainer.Visibility = Visibility.Visible;
                 return; 
             }
-            if (!modalSettings.IsToaster && modalSettings.IsModalTypeOf != StaticTypes.ModalType.Page)
+            if (!modalSettings.IsToaster && modalSettings.ModalType != StaticTypes.ModalType.Page)
             {
                 ConfigureNotification(modalSettings);
                 ModalContainer.Visibility = Visibility.Visible;
@@ -165,7 +165,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             ToasterContentContainer.AddHandler(MouseLeftButtonDownEvent, new RoutedEventHandler(ToasterCloseHandler), true);
             ToasterStringContent.Text = modalSettings.MessageContent;
             
-            switch (modalSettings.IsModalTypeOf)
+            switch (modalSettings.ModalType)
             {
                 
                 
@@ -245,7 +245,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
 
             ModalStringContent.Text = modalSettings.MessageContent;
             
-            switch (modalSettings.IsModalTypeOf)
+            switch (modalSettings.ModalType)
             {
                 case StaticTypes.ModalType.Error:
                     ModalContentContainer.BorderBrush = AppColors.OtherColors.ErrorBackground;
@@ -481,7 +481,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
     }
     
     /// <summary>
-    /// These factories set IsModalTypeOf before IsToaster in each initializer. The IsToaster setter
+    /// These factories set ModalType before IsToaster in each initializer. The IsToaster setter
     /// reads the type, so that order matters.
     /// </summary>
     public static class Modals {
@@ -490,7 +490,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = true,
-                IsModalTypeOf = StaticTypes.ModalType.Page,
+                ModalType = StaticTypes.ModalType.Page,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -509,7 +509,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = true,
-                IsModalTypeOf = StaticTypes.ModalType.Page,
+                ModalType = StaticTypes.ModalType.Page,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = true,
@@ -533,7 +533,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Page,
+                ModalType = StaticTypes.ModalType.Page,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -552,7 +552,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Page,
+                ModalType = StaticTypes.ModalType.Page,
                 showCancelButton = true,
                 showOkButton = true,
                 IsHeaderDisplayed = false,
@@ -575,7 +575,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Page,
+                ModalType = StaticTypes.ModalType.Page,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -594,7 +594,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Page,
+                ModalType = StaticTypes.ModalType.Page,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = true,
@@ -615,7 +615,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Page,
+                ModalType = StaticTypes.ModalType.Page,
                 showCancelButton = true,
                 showOkButton = true,
                 IsHeaderDisplayed = false,
@@ -638,7 +638,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Info,
+                ModalType = StaticTypes.ModalType.Info,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -652,7 +652,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Info,
+                ModalType = StaticTypes.ModalType.Info,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -665,7 +665,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Error,
+                ModalType = StaticTypes.ModalType.Error,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -679,7 +679,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Error,
+                ModalType = StaticTypes.ModalType.Error,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -693,7 +693,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Warning,
+                ModalType = StaticTypes.ModalType.Warning,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -708,7 +708,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Warning,
+                ModalType = StaticTypes.ModalType.Warning,
                 showCancelButton = true,
                 showOkButton = true,
                 IsHeaderDisplayed = false,
@@ -729,7 +729,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Warning,
+                ModalType = StaticTypes.ModalType.Warning,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -743,7 +743,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Success,
+                ModalType = StaticTypes.ModalType.Success,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -757,7 +757,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             return new ModalSettings
             {
                 showCloseButton = false,
-                IsModalTypeOf = StaticTypes.ModalType.Success,
+                ModalType = StaticTypes.ModalType.Success,
                 showCancelButton = false,
                 showOkButton = false,
                 IsHeaderDisplayed = false,
@@ -779,7 +779,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
         private bool isToaster;
         public string OkButtonText { get; set; }
         public string CancelButtonText { get; set; }
-        public StaticTypes.ModalType IsModalTypeOf { get; set; }
+        public StaticTypes.ModalType ModalType { get; set; }
         public bool IsHeaderDisplayed { get; set; }
         public string HeaderText { get; set; }
         public Page ModalPageContent { get; set; }
@@ -801,11 +801,11 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
             set
             {
                // Toasters cannot host a Page, so asking for a Page toaster turns it into Info.
-               // This works only if IsModalTypeOf is assigned before IsToaster. Setting it
+               // This works only if ModalType is assigned before IsToaster. Setting it
                // afterwards, or back to Page later, bypasses the switch.
-               if(IsModalTypeOf == StaticTypes.ModalType.Page & value)
+               if(ModalType == StaticTypes.ModalType.Page & value)
                 {
-                    this.IsModalTypeOf = StaticTypes.ModalType.Info;
+                    this.ModalType = StaticTypes.ModalType.Info;
                 }
                this.isToaster = value;
             }
