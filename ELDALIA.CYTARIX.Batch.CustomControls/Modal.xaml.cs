@@ -449,31 +449,31 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
         }
     }
 
-    public static class Extenstion
+    public static class ModalExtensions
     {
         /// <summary>
         /// Each result message goes on its own line. For example, two results "Name required" and
         /// "Date invalid" give a two-line toaster. With no results, an empty toaster is still shown
         /// for Error, Success and Warning. Other result types show nothing.
         /// </summary>
-        public static void ToasterResults(this Modal Modal,FormSubmissionResults FormResults)
+        public static void ToasterResults(this Modal modal,FormSubmissionResults formResults)
         {
-            StringBuilder r = new StringBuilder();
-            foreach (var result in FormResults.Results)
+            StringBuilder messages = new StringBuilder();
+            foreach (var result in formResults.Results)
             {
-                r.AppendLine(result.Message);
+                messages.AppendLine(result.Message);
             }
-            switch (FormResults.ResultsType) { 
+            switch (formResults.ResultsType) { 
                 case StaticTypes.ModalType.Error:
-                    Modal.Show(Modals.ErrorToaster(r.ToString()));
+                    modal.Show(Modals.ErrorToaster(messages.ToString()));
                     break;
 
                 case StaticTypes.ModalType.Success:
-                    Modal.Show(Modals.SuccessToaster(r.ToString()));
+                    modal.Show(Modals.SuccessToaster(messages.ToString()));
                     break;
 
                 case StaticTypes.ModalType.Warning:
-                    Modal.Show(Modals.WarningToaster(r.ToString()));
+                    modal.Show(Modals.WarningToaster(messages.ToString()));
                     break;
                 default:                break;
             }

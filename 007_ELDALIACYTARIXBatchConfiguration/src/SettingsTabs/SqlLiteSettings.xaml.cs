@@ -139,7 +139,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                     FormResults.ResultsType = StaticTypes.ModalType.Error;
                     FormResults.Results = new List<FormSubmissionResult> { result };
                 }
-                Extenstion.ToasterResults(Modal, FormResults);
+                ModalExtensions.ToasterResults(Modal, FormResults);
             }
         }
         #endregion

@@ -281,7 +281,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
         {
             if (FormResults != null)
             {
-                CustomControls.Extenstion.ToasterResults(Modal, FormResults);
+                CustomControls.ModalExtensions.ToasterResults(Modal, FormResults);
             }
 
             //Check the form data to clean any changes
