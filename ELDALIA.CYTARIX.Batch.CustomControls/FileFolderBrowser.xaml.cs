@@ -8,7 +8,7 @@ namespace ELDALIA.CYTARIX.Batch.CustomControls
 {
     /// <summary>
     /// A path text box with a browse button. The button picks a file, or the folder the dialog is
-    /// in when the folder entry is accepted. The text is bound, so FormVaildation can mark it.
+    /// in when the folder entry is accepted. The text is bound, so FormValidation can mark it.
     /// </summary>
     public partial class FileFolderBrowser : UserControl
     {

@@ -83,8 +83,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
       cboxMappedValue.Visibility = Visibility.Visible;
       txtStaticValue.Visibility = Visibility.Collapsed;
       ExportColumnDefs.SelectedIndex = -1;
-      FormVaildation.ClearInvalidControlMessage(txtStaticValue);
-      FormVaildation.ClearInvalidControlMessage(txtCoumnName);
+      FormValidation.ClearInvalidControlMessage(txtStaticValue);
+      FormValidation.ClearInvalidControlMessage(txtCoumnName);
       // Clearing colDefToModify ends edit mode. Delete and Update rely on it being set by a grid
       // selection.
       colDefToModify = null;
@@ -102,8 +102,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
       cboxMappedValue.Visibility = Visibility.Visible;
       txtStaticValue.Visibility = Visibility.Collapsed;
       ExportColumnDefs.SelectedIndex = -1;
-      FormVaildation.ClearInvalidControlMessage(txtStaticValue);
-      FormVaildation.ClearInvalidControlMessage(txtCoumnName);
+      FormValidation.ClearInvalidControlMessage(txtStaticValue);
+      FormValidation.ClearInvalidControlMessage(txtCoumnName);
       colDefToModify = null;
       ResetDg();
       ModExportColBtns.Visibility = Visibility.Hidden;
@@ -116,9 +116,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
       var validMapping = reqMapping.Validate(txtCoumnName.Text, System.Globalization.CultureInfo.CurrentCulture);
       if (!validMapping.IsValid) {
         IsValid = false;
-        FormVaildation.ShowInvalidControlMessage(txtCoumnName, validMapping.ErrorContent);
+        FormValidation.ShowInvalidControlMessage(txtCoumnName, validMapping.ErrorContent);
       } else {
-        FormVaildation.ClearInvalidControlMessage(txtCoumnName);
+        FormValidation.ClearInvalidControlMessage(txtCoumnName);
       }
 
       // The check box is two-state and starts checked, so Value is always set here.
@@ -128,10 +128,10 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
           var validMappedValue = reqCbox.Validate(txtCoumnName.Text, System.Globalization.CultureInfo.CurrentCulture);
           if (!validMappedValue.IsValid) {
             IsValid = false;
-            FormVaildation.ShowInvalidControlMessage(cboxMappedValue, validMappedValue.ErrorContent);
+            FormValidation.ShowInvalidControlMessage(cboxMappedValue, validMappedValue.ErrorContent);
           }
         } else {
-          FormVaildation.ClearInvalidControlMessage(cboxMappedValue);
+          FormValidation.ClearInvalidControlMessage(cboxMappedValue);
         }
       } else {
         // In static mode the text box must be non-empty.
@@ -140,9 +140,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
         var validStatic = reqMapping.Validate(txtStaticValue.Text, System.Globalization.CultureInfo.CurrentCulture);
         if (!validStatic.IsValid) {
           IsValid = false;
-          FormVaildation.ShowInvalidControlMessage(txtStaticValue, validStatic.ErrorContent);
+          FormValidation.ShowInvalidControlMessage(txtStaticValue, validStatic.ErrorContent);
         } else {
-          FormVaildation.ClearInvalidControlMessage(txtStaticValue);
+          FormValidation.ClearInvalidControlMessage(txtStaticValue);
         }
       }
       return IsValid;

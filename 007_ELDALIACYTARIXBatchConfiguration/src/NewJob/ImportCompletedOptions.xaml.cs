@@ -59,7 +59,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             ckbExportXml.Background = AppColors.OtherColors.White;
             ckbExportXml.BorderBrush = AppColors.NeutralColors.Gray700;
             fileFolderBrowser.SetControlValue(string.Empty, true);
-            ValidationRules.FormVaildation.ClearInvalidControlMessage(ddlGroupingNode);
+            ValidationRules.FormValidation.ClearInvalidControlMessage(ddlGroupingNode);
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
         private void ckbSendEmailNotifications_Unchecked(object sender, RoutedEventArgs e) {
             txtEmailAddresses.IsEnabled = false;
             txtEmailAddresses.Text = string.Empty;
-            ValidationRules.FormVaildation.ClearInvalidControlMessage(txtEmailAddresses);
+            ValidationRules.FormValidation.ClearInvalidControlMessage(txtEmailAddresses);
         }
 
         /// <summary>
@@ -204,9 +204,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
 
                 if (!txtEmailAddressesValid.IsValid) {
                     formValid = false;
-                    ValidationRules.FormVaildation.ShowInvalidControlMessage(txtEmailAddresses, txtEmailAddressesValid.ErrorContent);
+                    ValidationRules.FormValidation.ShowInvalidControlMessage(txtEmailAddresses, txtEmailAddressesValid.ErrorContent);
                 } else {
-                    ValidationRules.FormVaildation.ClearInvalidControlMessage(txtEmailAddresses);
+                    ValidationRules.FormValidation.ClearInvalidControlMessage(txtEmailAddresses);
                 }
             }
 
@@ -229,9 +229,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
 
                     if (!ddlGroupingNodeValid.IsValid) {
                         formValid = false;
-                        ValidationRules.FormVaildation.ShowInvalidControlMessage(ddlGroupingNode, ddlGroupingNodeValid.ErrorContent);
+                        ValidationRules.FormValidation.ShowInvalidControlMessage(ddlGroupingNode, ddlGroupingNodeValid.ErrorContent);
                     } else {
-                        ValidationRules.FormVaildation.ClearInvalidControlMessage(ddlGroupingNode);
+                        ValidationRules.FormValidation.ClearInvalidControlMessage(ddlGroupingNode);
                     }
                 }
             }

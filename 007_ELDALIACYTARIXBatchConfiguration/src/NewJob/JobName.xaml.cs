@@ -50,7 +50,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
 
         private void ddlFileType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            FormVaildation.ClearInvalidControlMessage(ddlDelimitor);
+            FormValidation.ClearInvalidControlMessage(ddlDelimitor);
 
             var filetype = (JobFileTypes)ddlFileType.SelectedValue;
             // Only the delimited file type uses a delimiter. For any other type the delimiter list
@@ -72,7 +72,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
 
         private void ddlDelimitor_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            FormVaildation.ClearInvalidControlMessage(txtOtherDelimitor);
+            FormValidation.ClearInvalidControlMessage(txtOtherDelimitor);
 
             var delimitorSelected = (JobFileTypeDelimitors)ddlDelimitor.SelectedValue;
             if (delimitorSelected != null)
@@ -103,7 +103,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             if (!jobNameValid.IsValid)
             {
                 formIsValid = false;
-                FormVaildation.ShowInvalidControlMessage(txtJobName, jobNameValid.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(txtJobName, jobNameValid.ErrorContent);
             }
             else
             {
@@ -118,7 +118,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                     {
                         formIsValid = false;
                         var customError = new ValidationResult(false, "Name is not unique");
-                        FormVaildation.ShowInvalidControlMessage(txtJobName, customError.ErrorContent);
+                        FormValidation.ShowInvalidControlMessage(txtJobName, customError.ErrorContent);
                     }
                 }
             }
@@ -146,7 +146,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 if (!fileTypeValid.IsValid)
                 {
                     formIsValid = false;
-                    FormVaildation.ShowInvalidControlMessage(ddlFileType, fileTypeValid.ErrorContent);
+                    FormValidation.ShowInvalidControlMessage(ddlFileType, fileTypeValid.ErrorContent);
                 }
             }
 
@@ -157,7 +157,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 if (!delimitedValid.IsValid)
                 {
                     formIsValid = false;
-                    FormVaildation.ShowInvalidControlMessage(ddlDelimitor, delimitedValid.ErrorContent);
+                    FormValidation.ShowInvalidControlMessage(ddlDelimitor, delimitedValid.ErrorContent);
                 }
                 else
                 {
@@ -167,7 +167,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             }
             else
             {
-                FormVaildation.ClearInvalidControlMessage(ddlDelimitor);
+                FormValidation.ClearInvalidControlMessage(ddlDelimitor);
             }
 
             // other delimitor
@@ -177,12 +177,12 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 if (!otherValid.IsValid)
                 {
                     formIsValid = false;
-                    FormVaildation.ShowInvalidControlMessage(txtOtherDelimitor, otherValid.ErrorContent);
+                    FormValidation.ShowInvalidControlMessage(txtOtherDelimitor, otherValid.ErrorContent);
                 }
             }
             else
             {
-                FormVaildation.ClearInvalidControlMessage(txtOtherDelimitor);
+                FormValidation.ClearInvalidControlMessage(txtOtherDelimitor);
             }
 
             if (formIsValid)

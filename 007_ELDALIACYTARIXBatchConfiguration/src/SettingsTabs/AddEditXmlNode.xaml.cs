@@ -85,42 +85,42 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             if (!resParentName.IsValid)
             {
                 formValid = false;
-                FormVaildation.ShowInvalidControlMessage(txtParentNodeName, resParentName.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(txtParentNodeName, resParentName.ErrorContent);
             }
 
             ValidationResult resNodeName = reqRule.Validate(txtNodeName.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!resNodeName.IsValid)
             {
                 formValid = false;
-                FormVaildation.ShowInvalidControlMessage(txtNodeName, resNodeName.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(txtNodeName, resNodeName.ErrorContent);
             }
 
             ValidationResult resNodeDisplayName = reqRule.Validate(txtNodeDisplayName.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!resNodeDisplayName.IsValid)
             {
                 formValid = false;
-                FormVaildation.ShowInvalidControlMessage(txtNodeDisplayName, resNodeDisplayName.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(txtNodeDisplayName, resNodeDisplayName.ErrorContent);
             }
 
             ValidationResult resDescription = reqRule.Validate(txtDescription.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!resDescription.IsValid)
             {
                 formValid = false;
-                FormVaildation.ShowInvalidControlMessage(txtDescription, resDescription.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(txtDescription, resDescription.ErrorContent);
             }
 
             ValidationResult resXPath = reqRule.Validate(txtXPath.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!resXPath.IsValid)
             {
                 formValid = false;
-                FormVaildation.ShowInvalidControlMessage(txtXPath, resXPath.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(txtXPath, resXPath.ErrorContent);
             }
 
             ValidationResult resDataType = reqRule.Validate(txtDataType.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!resDataType.IsValid)
             {
                 formValid = false;
-                FormVaildation.ShowInvalidControlMessage(txtDataType, resDataType.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(txtDataType, resDataType.ErrorContent);
             }
 
 

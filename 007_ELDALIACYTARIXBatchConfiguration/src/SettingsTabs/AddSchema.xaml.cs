@@ -43,7 +43,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             if (!resName.IsValid)
             {
                 formValid = false;
-                FormVaildation.ShowInvalidControlMessage(txtSchemaName, resName.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(txtSchemaName, resName.ErrorContent);
             }
         
 

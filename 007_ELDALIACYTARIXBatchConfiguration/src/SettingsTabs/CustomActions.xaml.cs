@@ -46,19 +46,19 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             ValidationResult resActionName = new Required().Validate(ActionName.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!resActionName.IsValid)
             {
-                FormVaildation.ShowInvalidControlMessage(ActionName, resActionName.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(ActionName, resActionName.ErrorContent);
                 isFormValid = false;
             }
             else if (!ActionName.Text.StartsWith("~"))
             {
                 var valid = new CustomError() { ErrorMessage = "Action Name must begin with ~ character" }.Validate(ActionName, System.Globalization.CultureInfo.CurrentCulture);
-                FormVaildation.ShowInvalidControlMessage(ActionName, valid.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(ActionName, valid.ErrorContent);
 
                 isFormValid = false;
             }
             else
             {
-                ELDALIA.CYTARIX.Batch.ValidationRules.FormVaildation.ClearInvalidControlMessage(ActionName);
+                ELDALIA.CYTARIX.Batch.ValidationRules.FormValidation.ClearInvalidControlMessage(ActionName);
             }
 
             // The Required rule runs only when nothing is selected. Any chosen type counts as
@@ -69,23 +69,23 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 if (!resddlCustomActionType.IsValid)
                 {
                     isFormValid = false;
-                    FormVaildation.ShowInvalidControlMessage(ddlCustomActionType, resddlCustomActionType.ErrorContent);
+                    FormValidation.ShowInvalidControlMessage(ddlCustomActionType, resddlCustomActionType.ErrorContent);
                 }
             }
             else
             {
-                ELDALIA.CYTARIX.Batch.ValidationRules.FormVaildation.ClearInvalidControlMessage(ddlCustomActionType);
+                ELDALIA.CYTARIX.Batch.ValidationRules.FormValidation.ClearInvalidControlMessage(ddlCustomActionType);
             }
 
             ValidationResult resPurpose = new Required().Validate(Purpose.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!resPurpose.IsValid)
             {
                 isFormValid = false;
-                FormVaildation.ShowInvalidControlMessage(Purpose, resPurpose.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(Purpose, resPurpose.ErrorContent);
             }
             else
             {
-                ELDALIA.CYTARIX.Batch.ValidationRules.FormVaildation.ClearInvalidControlMessage(Purpose);
+                ELDALIA.CYTARIX.Batch.ValidationRules.FormValidation.ClearInvalidControlMessage(Purpose);
             }
 
 

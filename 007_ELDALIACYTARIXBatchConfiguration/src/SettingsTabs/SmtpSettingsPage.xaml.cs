@@ -41,56 +41,56 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             var SmtpServerResult = str.Validate(SmtpServer.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SmtpServerResult.IsValid)
             {
-                FormVaildation.ShowInvalidControlMessage(SmtpServer, SmtpServerResult.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(SmtpServer, SmtpServerResult.ErrorContent);
                 results = false;
             }
             else
             {
-                FormVaildation.ClearInvalidControlMessage(SmtpServer);
+                FormValidation.ClearInvalidControlMessage(SmtpServer);
             }
 
             var SmtpPortResult = str.Validate(SmtpPort.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SmtpPortResult.IsValid)
             {
-                FormVaildation.ShowInvalidControlMessage(SmtpPort, SmtpPortResult.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(SmtpPort, SmtpPortResult.ErrorContent);
                 results = false;
             }
             else
             {
-                FormVaildation.ClearInvalidControlMessage(SmtpPort);
+                FormValidation.ClearInvalidControlMessage(SmtpPort);
             }
 
             var SmtpUserResult = str.Validate(SmtpUser.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SmtpUserResult.IsValid)
             {
-                FormVaildation.ShowInvalidControlMessage(SmtpUser, SmtpUserResult.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(SmtpUser, SmtpUserResult.ErrorContent);
                 results = false;
             }
             else
             {
-                FormVaildation.ClearInvalidControlMessage(SmtpUser);
+                FormValidation.ClearInvalidControlMessage(SmtpUser);
             }
 
             var SmtpPassResult = str.Validate(SmtpPass.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SmtpPassResult.IsValid)
             {
-                FormVaildation.ShowInvalidControlMessage(SmtpPass, SmtpPassResult.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(SmtpPass, SmtpPassResult.ErrorContent);
                 results = false;
             }
             else
             {
-                FormVaildation.ClearInvalidControlMessage(SmtpPass);
+                FormValidation.ClearInvalidControlMessage(SmtpPass);
             }
 
             var SendFromEmailResult = str.Validate(SendFromEmail.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SendFromEmailResult.IsValid)
             {
-                FormVaildation.ShowInvalidControlMessage(SendFromEmail, SendFromEmailResult.ErrorContent);
+                FormValidation.ShowInvalidControlMessage(SendFromEmail, SendFromEmailResult.ErrorContent);
                 results = false;
             }
             else
             {
-                FormVaildation.ClearInvalidControlMessage(SendFromEmail);
+                FormValidation.ClearInvalidControlMessage(SendFromEmail);
             }
 
             return results;

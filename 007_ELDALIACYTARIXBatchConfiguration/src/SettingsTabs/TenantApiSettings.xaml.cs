@@ -105,9 +105,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 FormResults = await Task.Run(() => { return SaveApiSettings(); });
 
                 //clear any error messages
-                FormVaildation.ClearInvalidControlMessage(TenantUrl);
-                FormVaildation.ClearInvalidControlMessage(Username);
-                FormVaildation.ClearInvalidControlMessage(ApiKey);
+                FormValidation.ClearInvalidControlMessage(TenantUrl);
+                FormValidation.ClearInvalidControlMessage(Username);
+                FormValidation.ClearInvalidControlMessage(ApiKey);
 
                 //Hide Spinner
                 Spinner.ReportProgress("Processing", IntExtensions.DivideBy(6, 6), true);
@@ -117,34 +117,34 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 if (!ValidTentanUrl.IsValid)
                 {
                     //Highlight error field
-                    FormVaildation.ShowInvalidControlMessage(TenantUrl, ValidTentanUrl.ErrorContent);
+                    FormValidation.ShowInvalidControlMessage(TenantUrl, ValidTentanUrl.ErrorContent);
                 }
                 else
                 {
                     //clear any error messages
-                    FormVaildation.ClearInvalidControlMessage(TenantUrl);
+                    FormValidation.ClearInvalidControlMessage(TenantUrl);
                 }
 
                 if (!ValidUsername.IsValid)
                 {
                     //Highlight error field
-                    FormVaildation.ShowInvalidControlMessage(Username, ValidUsername.ErrorContent);
+                    FormValidation.ShowInvalidControlMessage(Username, ValidUsername.ErrorContent);
                 }
                 else
                 {
                     //clear any error messages
-                    FormVaildation.ClearInvalidControlMessage(Username);
+                    FormValidation.ClearInvalidControlMessage(Username);
                 }
 
                 if (!ValidApiKey.IsValid)
                 {
                     //Highlight error field
-                    FormVaildation.ShowInvalidControlMessage(ApiKey, ValidApiKey.ErrorContent);
+                    FormValidation.ShowInvalidControlMessage(ApiKey, ValidApiKey.ErrorContent);
                 }
                 else
                 {
                     //clear any error messages
-                    FormVaildation.ClearInvalidControlMessage(ApiKey);
+                    FormValidation.ClearInvalidControlMessage(ApiKey);
                 }
             }
         }

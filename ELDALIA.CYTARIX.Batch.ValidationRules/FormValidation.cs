@@ -7,7 +7,7 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
     /// Marks or clears WPF validation errors on a bound TextBox or ComboBox from code, outside the
     /// binding's own rules.
     /// </summary>
-    public static class FormVaildation
+    public static class FormValidation
     {
         /// <summary>
         ///     Forms the invalid control message.
