@@ -21,7 +21,7 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
         #endregion
 
         #region Methods
-        public override ValidationResult Validate(object crtlValue, CultureInfo cultureInfo)
+        public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             return new ValidationResult(false, ErrorMessage);
         }

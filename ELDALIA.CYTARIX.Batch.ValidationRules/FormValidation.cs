@@ -57,7 +57,6 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
         /// </summary>
         public static void ClearInvalidControlMessage(this TextBox control)
         {
-            var bExpr = BindingOperations.GetBindingExpression(control, TextBox.TextProperty);
             var bExprBase = BindingOperations.GetBindingExpressionBase(control, TextBox.TextProperty);
 
             if (bExprBase != null)
@@ -66,7 +65,6 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
 
         public static void ClearInvalidControlMessage(this ComboBox control)
         {
-            var bExpr = BindingOperations.GetBindingExpression(control, ComboBox.TextProperty);
             var bExprBase = BindingOperations.GetBindingExpressionBase(control, ComboBox.TextProperty);
 
             // No null check here, so the ComboBox must have a Text binding.

@@ -54,7 +54,7 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
 
             // if any errors exists in passing requiredElements form is not valid
             if (!validResults.Contains(null))
-                if (validResults.Where(x => x == true).Count() > default(int))
+                if (validResults.Where(x => x == true).Count() > 0)
                     return false;
                 else
                     return true;

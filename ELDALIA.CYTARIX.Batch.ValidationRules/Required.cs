@@ -20,10 +20,10 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
         #endregion
 
         #region Methods
-        public override ValidationResult Validate(object crtlValue, CultureInfo cultureInfo)
+        public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             //Checks for Null or Empty Values
-            if (!crtlValue.IsNotNullorEmpty()) return new ValidationResult(false, ErrorMessage);
+            if (!value.IsNotNullorEmpty()) return new ValidationResult(false, ErrorMessage);
             return ValidationResult.ValidResult;
         }
         #endregion

@@ -19,13 +19,12 @@ namespace ELDALIA.CYTARIX.Batch.ValidationRules
         #endregion
 
         #region Methods
-        public override ValidationResult Validate(object crtlValue, CultureInfo cultureInfo)
+        public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             //Checks for numerial values in TextBox
-            int isInt;
             // ToString is called on the value directly, so a null value throws instead of failing
             // validation.
-            if (int.TryParse(crtlValue.ToString(), out isInt)) return ValidationResult.ValidResult;
+            if (int.TryParse(value.ToString(), out _)) return ValidationResult.ValidResult;
 
             return new ValidationResult(false, ErrorMessage);
         }
