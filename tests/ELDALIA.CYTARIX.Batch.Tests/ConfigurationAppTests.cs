@@ -16,8 +16,8 @@ namespace ELDALIA.CYTARIX.Batch.Tests
         [Fact]
         public void StartupUriNamesAWindowTheBuiltExeHolds()
         {
-            var folder = Path.Combine(TestEnvironment.RepositoryRoot, "007_ELDALIACYTARIXBatchConfiguration");
-            var startupUri = (string)XDocument.Load(Path.Combine(folder, "src", "App.xaml")).Root.Attribute("StartupUri");
+            var folder = Path.Combine(TestEnvironment.RepositoryRoot, "ELDALIA.CYTARIX.Batch.Configuration");
+            var startupUri = (string)XDocument.Load(Path.Combine(folder, "App.xaml")).Root.Attribute("StartupUri");
             var exe = Assembly.LoadFile(Path.Combine(folder, "bin", "Debug", "ELDALIA.CYTARIX.Batch.Configuration.exe"));
             string[] compiled;
             using (var reader = new ResourceReader(exe.GetManifestResourceStream("ELDALIA.CYTARIX.Batch.Configuration.g.resources")))
