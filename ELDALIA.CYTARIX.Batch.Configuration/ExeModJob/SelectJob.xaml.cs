@@ -26,7 +26,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
         private static ucSpinner Spinner = mainWin.Spinner;
         private static Modal Modal = mainWin.Modal;
         private static MessagePassThrough MessagePass = mainWin.MsgPass;
-        private static Progressbar ProgressBarCrtl = mainWin.progressBar;
+        private static Progressbar ProgressBarCtrl = mainWin.progressBar;
 
         private int BatchJobID { get; set; }
         public SelectJob()
@@ -174,12 +174,12 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
             // These step counts are added per record only for the export options set to "True".
             // The comparison is exact and case-sensitive, unlike the ExportNotRequired check,
             // which lowercases its value.
-            int xmlResponesCreation = (batchJob.JobExports.ExportXMls == "True") ? 3 : 0;
+            int xmlResponsesCreation = (batchJob.JobExports.ExportXMls == "True") ? 3 : 0;
             int createExportList = (batchJob.JobExports.ExportCSV == "True") ? 3 : 0;
             int exportToCSV = (batchJob.JobExports.ExportCSV == "True") ? 2 : 0;
 
 
-            long totalUpdates = inlineUpdates + createDetailsRead + xmlRequestCreation + xmlRequestSending + xmlResponesCreation + createExportList + exportToCSV;
+            long totalUpdates = inlineUpdates + createDetailsRead + xmlRequestCreation + xmlRequestSending + xmlResponsesCreation + createExportList + exportToCSV;
 
             long progressItemsCount = batchJob.GetRecordCounts();
 
@@ -202,12 +202,12 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
             // the same fixed share no matter which stage reports it.
             var percentPerProgressUpdate = CalculatePerUpdatePercentage(executionDetails.BatchJob, 5);
             executionDetails.StartedDTG = DateTime.Now;
-            executionDetails.ProgressUpdater = new Action<string>(msg => { ProgressBarCrtl.ReportProgress(msg, percentPerProgressUpdate); });
+            executionDetails.ProgressUpdater = new Action<string>(msg => { ProgressBarCtrl.ReportProgress(msg, percentPerProgressUpdate); });
 
             // The callback passed here shows the success or failure modal when the bar finishes.
             // It reads executionDetails when it runs, so it sees the status set by the background
             // task.
-            ProgressBarCrtl.ShowProgressBar(() => { ProgressBarCallBack(executionDetails); });
+            ProgressBarCtrl.ShowProgressBar(() => { ProgressBarCallBack(executionDetails); });
             executionDetails.ProgressUpdater.Invoke("Batch Importing Started");
 
 
@@ -237,7 +237,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
                     {
                         executionDetails.CompletedDTG = DateTime.Now;
                         SendFailureEmailAsync(executionDetails);
-                        ProgressBarCrtl.ReportProgress("Batch Job Failed", 100, true);
+                        ProgressBarCtrl.ReportProgress("Batch Job Failed", 100, true);
                         Logger.Error("Batch Processing Failure", executionDetails.Status.Exception);
                         return executionDetails;
                     }
@@ -285,7 +285,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
                     }
                     
                     executionDetails.CompletedDTG = DateTime.Now;
-                    ProgressBarCrtl.ReportProgress("Batch Importing Completed", 100, true);
+                    ProgressBarCtrl.ReportProgress("Batch Importing Completed", 100, true);
 
                     Logger.Debug("Batch Processing Execution Successfully Processed");
                     return executionDetails;
@@ -295,7 +295,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
                     executionDetails.CompletedDTG = DateTime.Now;
                     // On an exception the bar is closed at 1 percent, not 100. The Status set here
                     // is what ProgressBarCallBack reads to build its error message.
-                    ProgressBarCrtl.ReportProgress("Batch Importing Failed", 1, true);
+                    ProgressBarCtrl.ReportProgress("Batch Importing Failed", 1, true);
                     Logger.Error("Batch Processing Failure", ex);
                     executionDetails.Status = new ExecutionStatus { IsComplete = false, Exception = ex };
                     SendFailureEmailAsync(executionDetails);

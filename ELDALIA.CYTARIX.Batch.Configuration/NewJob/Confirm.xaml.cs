@@ -91,7 +91,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             details.Visibility = Visibility.Visible;
         }
 
-        private void btnSve_Click(object sender, RoutedEventArgs e)
+        private void btnSave_Click(object sender, RoutedEventArgs e)
         {
             // A non-null ID marks a job that is already stored, so only edits get the modified-by
             // user and time. A new job is saved without them.

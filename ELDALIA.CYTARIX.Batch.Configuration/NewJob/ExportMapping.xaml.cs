@@ -56,7 +56,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
     private void btnUpdateExportCol_Click(object sender, RoutedEventArgs e) {
       if (formValid()) {
         // A new name that another mapping already has is refused before the old entry is removed.
-        if (txtCoumnName.Text.ToUpper() != colDefToModify.ColumnName.ToUpper() && jobExportMappings.Any(x => x.ColumnName.ToUpper() == txtCoumnName.Text.ToUpper())) {
+        if (txtColumnName.Text.ToUpper() != colDefToModify.ColumnName.ToUpper() && jobExportMappings.Any(x => x.ColumnName.ToUpper() == txtColumnName.Text.ToUpper())) {
           Modal.Show(Modals.ErrorToaster("Column Name already exists within the mapping"));
           return;
         }
@@ -78,13 +78,13 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
     private void btnCancelExportCol_Click(object sender, RoutedEventArgs e) {
       txtStaticValue.Text = string.Empty;
       cboxMappedValue.SelectedIndex = -1;
-      txtCoumnName.Text = string.Empty;
+      txtColumnName.Text = string.Empty;
       ckbFromXml.IsChecked = true;
       cboxMappedValue.Visibility = Visibility.Visible;
       txtStaticValue.Visibility = Visibility.Collapsed;
       ExportColumnDefs.SelectedIndex = -1;
       FormValidation.ClearInvalidControlMessage(txtStaticValue);
-      FormValidation.ClearInvalidControlMessage(txtCoumnName);
+      FormValidation.ClearInvalidControlMessage(txtColumnName);
       // Clearing colDefToModify ends edit mode. Delete and Update rely on it being set by a grid
       // selection.
       colDefToModify = null;
@@ -97,13 +97,13 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
       this.jobExportMappingsDG.Remove(colDefToModify);
       txtStaticValue.Text = string.Empty;
       cboxMappedValue.SelectedIndex = -1;
-      txtCoumnName.Text = string.Empty;
+      txtColumnName.Text = string.Empty;
       ckbFromXml.IsChecked = true;
       cboxMappedValue.Visibility = Visibility.Visible;
       txtStaticValue.Visibility = Visibility.Collapsed;
       ExportColumnDefs.SelectedIndex = -1;
       FormValidation.ClearInvalidControlMessage(txtStaticValue);
-      FormValidation.ClearInvalidControlMessage(txtCoumnName);
+      FormValidation.ClearInvalidControlMessage(txtColumnName);
       colDefToModify = null;
       ResetDg();
       ModExportColBtns.Visibility = Visibility.Hidden;
@@ -113,19 +113,19 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
     private bool formValid() {
       bool IsValid = true;
       var reqMapping = new Required() { ErrorMessage = "Required" };
-      var validMapping = reqMapping.Validate(txtCoumnName.Text, System.Globalization.CultureInfo.CurrentCulture);
+      var validMapping = reqMapping.Validate(txtColumnName.Text, System.Globalization.CultureInfo.CurrentCulture);
       if (!validMapping.IsValid) {
         IsValid = false;
-        FormValidation.ShowInvalidControlMessage(txtCoumnName, validMapping.ErrorContent);
+        FormValidation.ShowInvalidControlMessage(txtColumnName, validMapping.ErrorContent);
       } else {
-        FormValidation.ClearInvalidControlMessage(txtCoumnName);
+        FormValidation.ClearInvalidControlMessage(txtColumnName);
       }
 
       // The check box is two-state and starts checked, so Value is always set here.
       if (ckbFromXml.IsChecked.Value) {
         if (cboxMappedValue.SelectedIndex < 0) {
           var reqCbox = new CustomError() { ErrorMessage = "Required" };
-          var validMappedValue = reqCbox.Validate(txtCoumnName.Text, System.Globalization.CultureInfo.CurrentCulture);
+          var validMappedValue = reqCbox.Validate(txtColumnName.Text, System.Globalization.CultureInfo.CurrentCulture);
           if (!validMappedValue.IsValid) {
             IsValid = false;
             FormValidation.ShowInvalidControlMessage(cboxMappedValue, validMappedValue.ErrorContent);
@@ -152,27 +152,27 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
 
       if (formValid()) {
         // The duplicate check ignores case, so "Name" and "NAME" count as the same column.
-        if (jobExportMappings.Where(x => x.ColumnName.ToUpper() == txtCoumnName.Text.ToUpper()).FirstOrDefault() == null) {
+        if (jobExportMappings.Where(x => x.ColumnName.ToUpper() == txtColumnName.Text.ToUpper()).FirstOrDefault() == null) {
           CytarixXmlSchemaDefinition selectedXmlMapping = (CytarixXmlSchemaDefinition)cboxMappedValue.SelectedItem;
           // Static values store XmlSchemaDefinitionID as 0. For those rows, ColumnData holds the
           // literal text instead of a node name.
           jobExportMappings.Add(new JobExportMappings() {
             FromXML = ckbFromXml.IsChecked == true ? "True" : "False",
-            ColumnName = txtCoumnName.Text,
+            ColumnName = txtColumnName.Text,
             ColumnData = ckbFromXml.IsChecked == true ? selectedXmlMapping.NodeDisplayName : txtStaticValue.Text,
             XmlSchemaDefinitionID = ckbFromXml.IsChecked == true ? selectedXmlMapping.ID : 0
           });
 
           jobExportMappingsDG.Add(new JobExportMappingDG() {
             FromXML = ckbFromXml.IsChecked == true ? "True" : "False",
-            ColumnName = txtCoumnName.Text,
+            ColumnName = txtColumnName.Text,
             ColumnData = ckbFromXml.IsChecked == true ? selectedXmlMapping.NodeDisplayName : txtStaticValue.Text,
           });
           ResetDg();
 
           txtStaticValue.Text = string.Empty;
           cboxMappedValue.SelectedIndex = -1;
-          txtCoumnName.Text = string.Empty;
+          txtColumnName.Text = string.Empty;
           ckbFromXml.IsChecked = true;
           cboxMappedValue.Visibility = Visibility.Visible;
           txtStaticValue.Visibility = Visibility.Collapsed;
@@ -193,7 +193,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
         // FromXML is stored as the text "True" or "False", not as a bool. This comparison must
         // match what the Add handler writes.
         ckbFromXml.IsChecked = itemSelected.FromXML == "True" ? true : false;
-        txtCoumnName.Text = itemSelected.ColumnName;
+        txtColumnName.Text = itemSelected.ColumnName;
         if (ckbFromXml.IsChecked.Value) {
           cboxMappedValue.Visibility = Visibility.Visible;
           txtStaticValue.Visibility = Visibility.Hidden;

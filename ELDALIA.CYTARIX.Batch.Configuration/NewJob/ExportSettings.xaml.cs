@@ -71,7 +71,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             new NavigateTo(System.Windows.Application.Current.MainWindow).Page(this, new NewJob.Confirm(batchJob, false));
         }
 
-        #region ResonseType/Export Label Stuff
+        #region ResponseType/Export Label Stuff
 
         private void ddlResponseType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {

@@ -102,7 +102,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             }
         }
 
-        private void IsRequestScheam_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        private void IsRequestSchema_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
             if (mainWin.IsTooltipsEnabled())
             {
@@ -110,7 +110,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             }
         }
 
-        private void IsRequestScheam_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+        private void IsRequestSchema_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
             if (mainWin.IsTooltipsEnabled())
             {

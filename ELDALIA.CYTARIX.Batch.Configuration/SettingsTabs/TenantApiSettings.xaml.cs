@@ -86,13 +86,13 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
 
             // The address check runs off the UI thread because it waits on network calls; the text
             // is read into a local first since the TextBox must only be touched on the UI thread.
-            ValidationResult ValidTentanUrl = await Task.Run(() => { return validateTenantUrl(tenantUrlValue); });
+            ValidationResult ValidTenantUrl = await Task.Run(() => { return validateTenantUrl(tenantUrlValue); });
             ValidationResult ValidUsername = validateUsername();
             ValidationResult ValidApiKey = validateApiKey();
 
             // All three checks run before any is reported, so every invalid field is flagged at
             // once rather than one per click.
-            if (ValidTentanUrl.IsValid && ValidUsername.IsValid && ValidApiKey.IsValid)
+            if (ValidTenantUrl.IsValid && ValidUsername.IsValid && ValidApiKey.IsValid)
             {
                 //Spinner
                 Spinner.Start(() => ProcessCompleted());
@@ -114,10 +114,10 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             }
             else
             {
-                if (!ValidTentanUrl.IsValid)
+                if (!ValidTenantUrl.IsValid)
                 {
                     //Highlight error field
-                    FormValidation.ShowInvalidControlMessage(TenantUrl, ValidTentanUrl.ErrorContent);
+                    FormValidation.ShowInvalidControlMessage(TenantUrl, ValidTenantUrl.ErrorContent);
                 }
                 else
                 {
