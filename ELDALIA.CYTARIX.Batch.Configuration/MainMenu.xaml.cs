@@ -121,8 +121,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration
         {
             // This loads the whole Jobs table only to count it. An empty table shows a warning and
             // stays on this page rather than opening a job list with nothing to choose.
-            int dbCount = DataModelExtensions.GetList<Data.Models.SqliteSchema.Jobs>(new Data.Models.SqliteSchema.Jobs()).Count;
-            if (dbCount <= 0)
+            int jobCount = DataModelExtensions.GetList<Data.Models.SqliteSchema.Jobs>(new Data.Models.SqliteSchema.Jobs()).Count;
+            if (jobCount <= 0)
             {
                 Modal.Show(Modals.Warning("There are no existing jobs, create a job first!"));
             }

@@ -46,9 +46,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             ColumnDefs.SelectedIndex = -1;
             var isValid = true;
             // Before the first column is added the grid has no ItemsSource yet.
-            var width = ColumnDefs.ItemsSource ?? ExistingColDefs;
+            var columns = ColumnDefs.ItemsSource ?? ExistingColDefs;
             int i = 0;
-            foreach (object item in width)
+            foreach (object item in columns)
             {
                 i++;
                 // The DataGrid virtualizes, so rows that are off screen have no container.

@@ -56,8 +56,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             // Only the delimited file type uses a delimiter. For any other type the delimiter list
             // is disabled, and on switching to delimited it is cleared so a choice has to be made
             // again.
-            var delimiteredID = new JobFileTypes().GetDelimitedType().FileType;
-            if (filetype.FileType != delimiteredID)
+            var delimitedFileType = new JobFileTypes().GetDelimitedType().FileType;
+            if (filetype.FileType != delimitedFileType)
             {
                 ddlDelimitor.IsEnabled = false;
             }
@@ -77,10 +77,10 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             var delimitorSelected = (JobFileTypeDelimitors)ddlDelimitor.SelectedValue;
             if (delimitorSelected != null)
             {
-                var otherID = new JobFileTypeDelimitors().GetOtherDelimitor().Delimitor;
+                var otherDelimitor = new JobFileTypeDelimitors().GetOtherDelimitor().Delimitor;
                 // The free-text delimiter box is only enabled for the "other" delimiter. Any other
                 // choice wipes its text, so a stale custom value is never kept.
-                txtOtherDelimitor.IsEnabled = delimitorSelected.Delimitor == otherID ? true : false;
+                txtOtherDelimitor.IsEnabled = delimitorSelected.Delimitor == otherDelimitor ? true : false;
                 if (!txtOtherDelimitor.IsEnabled)
                 {
                     txtOtherDelimitor.Text = null;
@@ -113,8 +113,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 {
                     // A true result from JobNameUnique is taken to mean the name is free. False
                     // shows the "not unique" error.
-                    var issueFound = batchJob.JobNameUnique();
-                    if (!issueFound)
+                    var nameIsUnique = batchJob.JobNameUnique();
+                    if (!nameIsUnique)
                     {
                         formIsValid = false;
                         var customError = new ValidationResult(false, "Name is not unique");

@@ -58,14 +58,14 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
 
             // Actions are appended after the two fixed XAML items, so index 0 is "Select Mapping
             // Code", index 1 is "Enter XPath" and actions start at index 2.
-            foreach(ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema.CustomActions custact in customActions)
+            foreach(ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema.CustomActions customAction in customActions)
             {
                 // The action name is both the label and the Tag, and the Tag is what gets written
                 // into XPath.
                 ddlMappingCode.Items.Add(new System.Windows.Controls.ComboBoxItem
                 {
-                    Content = custact.ActionName,
-                    Tag = custact.ActionName
+                    Content = customAction.ActionName,
+                    Tag = customAction.ActionName
                 });
             }
 

@@ -37,8 +37,8 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
         {
             bool results = true;
 
-            ValidationRule str = new Required();
-            var SmtpServerResult = str.Validate(SmtpServer.Text, System.Globalization.CultureInfo.CurrentCulture);
+            ValidationRule required = new Required();
+            var SmtpServerResult = required.Validate(SmtpServer.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SmtpServerResult.IsValid)
             {
                 FormValidation.ShowInvalidControlMessage(SmtpServer, SmtpServerResult.ErrorContent);
@@ -49,7 +49,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 FormValidation.ClearInvalidControlMessage(SmtpServer);
             }
 
-            var SmtpPortResult = str.Validate(SmtpPort.Text, System.Globalization.CultureInfo.CurrentCulture);
+            var SmtpPortResult = required.Validate(SmtpPort.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SmtpPortResult.IsValid)
             {
                 FormValidation.ShowInvalidControlMessage(SmtpPort, SmtpPortResult.ErrorContent);
@@ -60,7 +60,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 FormValidation.ClearInvalidControlMessage(SmtpPort);
             }
 
-            var SmtpUserResult = str.Validate(SmtpUser.Text, System.Globalization.CultureInfo.CurrentCulture);
+            var SmtpUserResult = required.Validate(SmtpUser.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SmtpUserResult.IsValid)
             {
                 FormValidation.ShowInvalidControlMessage(SmtpUser, SmtpUserResult.ErrorContent);
@@ -71,7 +71,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 FormValidation.ClearInvalidControlMessage(SmtpUser);
             }
 
-            var SmtpPassResult = str.Validate(SmtpPass.Text, System.Globalization.CultureInfo.CurrentCulture);
+            var SmtpPassResult = required.Validate(SmtpPass.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SmtpPassResult.IsValid)
             {
                 FormValidation.ShowInvalidControlMessage(SmtpPass, SmtpPassResult.ErrorContent);
@@ -82,7 +82,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 FormValidation.ClearInvalidControlMessage(SmtpPass);
             }
 
-            var SendFromEmailResult = str.Validate(SendFromEmail.Text, System.Globalization.CultureInfo.CurrentCulture);
+            var SendFromEmailResult = required.Validate(SendFromEmail.Text, System.Globalization.CultureInfo.CurrentCulture);
             if (!SendFromEmailResult.IsValid)
             {
                 FormValidation.ShowInvalidControlMessage(SendFromEmail, SendFromEmailResult.ErrorContent);

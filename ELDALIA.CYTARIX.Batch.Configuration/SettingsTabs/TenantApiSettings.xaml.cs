@@ -57,17 +57,17 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
                 {
                     string sql = "SELECT URL,Username,ApiKey FROM CytarixApiSettings WHERE ID = 1";
 
-                    var d = conn.ExecuteQuery(sql);
-                    if (d.Rows.Count > 0)
+                    var savedSettings = conn.ExecuteQuery(sql);
+                    if (savedSettings.Rows.Count > 0)
                     {
                         // Records whether row 1 exists so saving later updates it instead of
                         // inserting a second row.
                         this.SettingsExists = true;
                         // new Uri throws on a stored value that is not absolute; the catch below
                         // then leaves the remaining fields blank.
-                        this.tenantAPI.Url = new Uri(d.Rows[0][0].ToString());
-                        this.tenantAPI.Username = d.Rows[0][1].ToString();
-                        this.tenantAPI.ApiKey = d.Rows[0][2].ToString();
+                        this.tenantAPI.Url = new Uri(savedSettings.Rows[0][0].ToString());
+                        this.tenantAPI.Username = savedSettings.Rows[0][1].ToString();
+                        this.tenantAPI.ApiKey = savedSettings.Rows[0][2].ToString();
                     }
                     else
                     {

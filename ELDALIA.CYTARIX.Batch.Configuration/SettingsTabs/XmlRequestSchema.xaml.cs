@@ -109,9 +109,9 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             // Inside each job, child rows are removed before their parent rows: fixed-width
             // columns and files first, then export mappings before their exports, and only then
             // the job itself.
-            foreach(var jm in jobGroups)
+            foreach(var jobGroup in jobGroups)
             {
-                int jobId = jm.FirstOrDefault().JobID;
+                int jobId = jobGroup.FirstOrDefault().JobID;
                 new JobFixedWidthColumns().GetListToBeDeleted<JobFixedWidthColumns>("JobID", jobId.ToString()).DeleteByID<JobFixedWidthColumns>();
                 var jobFile = new JobFiles().GetListToBeDeleted<JobFiles>("JobID", jobId.ToString());
                 jobFile.DeleteByID<JobFiles>();
