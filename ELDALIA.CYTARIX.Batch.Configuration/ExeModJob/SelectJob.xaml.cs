@@ -73,13 +73,13 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
             var selectedJobExports = new JobExports();
             using (var db = new Database(AppSettings.SqliteDBPath))
             {
-                selectedJobExports =  db.ExecuteQuerySingleResult<JobExports>($"SELECT * FROM JobExports WHERE JobID={BatchJobID}"); ;
+                selectedJobExports =  db.ExecuteQuerySingleResult<JobExports>($"SELECT * FROM JobExports WHERE JobID={BatchJobID}");
             }
             //File Parsing 
             lblCreatedBy.Content = selectedJob.CreatedBy;
             lblCreatedOn.Content = selectedJob.CreatedDTG;
             lblModifiedBy.Content = selectedJob.LastModifiedBy.IsNotNullorEmpty() ? selectedJob.LastModifiedBy : "N/A" ;
-            lblModifiedOn.Content = selectedJob.LastModifiedDTG.IsNotNullorEmpty()? selectedJob.LastModifiedDTG : "N/A"; ;
+            lblModifiedOn.Content = selectedJob.LastModifiedDTG.IsNotNullorEmpty()? selectedJob.LastModifiedDTG : "N/A";
 
 
             // This takes the first mapping for the job. The next line assumes such a mapping
@@ -96,7 +96,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.ExeModJob
             // them again after an earlier job hid them.
             if(selectedJobFile.FileTypeID==new JobFileTypes().GetExcelType().ID) {
                 lblDelimitor.Visibility = Visibility.Collapsed;
-                lblOther.Visibility= Visibility.Collapsed; ;
+                lblOther.Visibility= Visibility.Collapsed;
                 lblDelimitorTitle.Visibility = Visibility.Collapsed;
                 lblOtherTitle.Visibility = Visibility.Collapsed;
             }

@@ -60,7 +60,6 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
           Modal.Show(Modals.ErrorToaster("Column Name already exists within the mapping"));
           return;
         }
-        CytarixXmlSchemaDefinition selectedXmlMapping = (CytarixXmlSchemaDefinition)cboxMappedValue.SelectedItem;
         // Rows are matched to stored mappings by column name, ignoring case, because the grid row
         // has no ID. Column names are kept unique the same way, so at most one mapping matches.
         jobExportMappings.Remove(jobExportMappings.Where(x => x.ColumnName.ToUpper() == colDefToModify.ColumnName.ToUpper()).FirstOrDefault());
@@ -135,7 +134,6 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
         }
       } else {
         // In static mode the text box must be non-empty.
-        var reqStaticValue = new Required();
         reqMapping.ErrorMessage = "Required";
         var validStatic = reqMapping.Validate(txtStaticValue.Text, System.Globalization.CultureInfo.CurrentCulture);
         if (!validStatic.IsValid) {
@@ -192,7 +190,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
         colDefToModify = itemSelected;
         // FromXML is stored as the text "True" or "False", not as a bool. This comparison must
         // match what the Add handler writes.
-        ckbFromXml.IsChecked = itemSelected.FromXML == "True" ? true : false;
+        ckbFromXml.IsChecked = itemSelected.FromXML == "True";
         txtColumnName.Text = itemSelected.ColumnName;
         if (ckbFromXml.IsChecked.Value) {
           cboxMappedValue.Visibility = Visibility.Visible;
@@ -278,7 +276,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob {
 
     private void cboxMappedValue_SelectionChanged(object sender, SelectionChangedEventArgs e) {
       // View Details needs a selected schema definition to open.
-      btnViewDetails.IsEnabled = cboxMappedValue.SelectedIndex > -1 ? true : false;
+      btnViewDetails.IsEnabled = cboxMappedValue.SelectedIndex > -1;
     }
   }
 }

@@ -197,7 +197,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 // the flag still get their saved values back.
                 if (job.ExportNotRequired == "False" || job.ExportNotRequired == null)
                 {
-                    ckbHasHeaders.IsChecked = job.HasColumnHeaders == "True" ? true : false;
+                    ckbHasHeaders.IsChecked = job.HasColumnHeaders == "True";
                 }
             }
         }
@@ -209,7 +209,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 var job = batchJob.JobExports;
                 if (job.ExportNotRequired == "False" || job.ExportNotRequired == null)
                 {
-                    ckbAppendDTG.IsChecked = job.AppendDateTime == "True" ? true : false;
+                    ckbAppendDTG.IsChecked = job.AppendDateTime == "True";
                 }
             }
         }

@@ -161,7 +161,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             {
                 // The SelectedIndex check above stops this from running when the selection is
                 // cleared, because AddedItems would be empty then.
-                colDefToModify = (FixedWidthColumnDefinition)e.AddedItems[0] as FixedWidthColumnDefinition;
+                colDefToModify = (FixedWidthColumnDefinition)e.AddedItems[0];
 
                 txtColumnName.Text = colDefToModify.Name;
                 txtColumnWidth.Text = colDefToModify.Width.ToString();

@@ -36,7 +36,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
         public ImportCompletedOptions(BatchJob existingBatchJob) {
             InitializeComponent();
             batchJob = existingBatchJob;
-            this.DataContext = (object)batchJob;
+            this.DataContext = batchJob;
         }
 
         /// <summary>
@@ -82,13 +82,13 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
         /// </summary>
         private void ckbExportNotRequired_Loaded(object sender, RoutedEventArgs e) {
             if (batchJob.JobExports != null) {
-                ckbExportNotRequired.IsChecked = batchJob.JobExports.ExportNotRequired == "True" ? true : false;
+                ckbExportNotRequired.IsChecked = batchJob.JobExports.ExportNotRequired == "True";
             }
         }
 
         private void ckbExportXml_Loaded(object sender, RoutedEventArgs e) {
             if (batchJob.JobExports != null) {
-                ckbExportXml.IsChecked = (batchJob.JobExports.ExportXMls == "True" ? true : false);
+                ckbExportXml.IsChecked = (batchJob.JobExports.ExportXMls == "True");
             }
         }
 
@@ -113,7 +113,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
 
         private void ckbExportCsv_Loaded(object sender, RoutedEventArgs e) {
             if (batchJob.JobExports != null) {
-                ckbExportCsv.IsChecked = batchJob.JobExports.ExportCSV == "True" ? true : false;
+                ckbExportCsv.IsChecked = batchJob.JobExports.ExportCSV == "True";
             }
         }
 
@@ -169,7 +169,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
 
         private void ckbSendEmailNotifications_Loaded(object sender, RoutedEventArgs e) {
             if (batchJob.JobExports != null) {
-                ckbSendEmailNotifications.IsChecked = (batchJob.JobExports.ExportNotification == "True" ? true : false);
+                ckbSendEmailNotifications.IsChecked = (batchJob.JobExports.ExportNotification == "True");
             }
         }
         private void txtEmailAddresses_Loaded(object sender, RoutedEventArgs e) {

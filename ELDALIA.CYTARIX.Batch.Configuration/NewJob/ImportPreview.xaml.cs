@@ -35,7 +35,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
             InitializeComponent();
             IsFixedWidthDef = isFixedWidthDef;
             batchJob = existingBatchJob;
-            this.DataContext = (object)batchJob;
+            this.DataContext = batchJob;
 
             // Excel preview errors are caught and shown, and the confirm box is disabled so the
             // user cannot move on; fixed-width and delimited preview errors are not caught here.

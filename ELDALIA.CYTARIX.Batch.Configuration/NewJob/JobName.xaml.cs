@@ -80,7 +80,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 var otherDelimitor = new JobFileTypeDelimitors().GetOtherDelimitor().Delimitor;
                 // The free-text delimiter box is only enabled for the "other" delimiter. Any other
                 // choice wipes its text, so a stale custom value is never kept.
-                txtOtherDelimitor.IsEnabled = delimitorSelected.Delimitor == otherDelimitor ? true : false;
+                txtOtherDelimitor.IsEnabled = delimitorSelected.Delimitor == otherDelimitor;
                 if (!txtOtherDelimitor.IsEnabled)
                 {
                     txtOtherDelimitor.Text = null;
@@ -236,7 +236,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.NewJob
                 var msgResult = System.Windows.MessageBox.Show(msgStr, msgTitle, msgButtons);
                 // Cancel puts the checkbox back to checked, which keeps the existing header-based
                 // mappings. OK leaves it unchecked.
-                ckbHadHeaders.IsChecked = msgResult == MessageBoxResult.Cancel ? true : false;
+                ckbHadHeaders.IsChecked = msgResult == MessageBoxResult.Cancel;
             }
         }
 

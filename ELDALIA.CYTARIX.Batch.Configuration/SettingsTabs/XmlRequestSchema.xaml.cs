@@ -27,7 +27,6 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             // The combo box is filled from the schema table with "XML Schema" as its placeholder
             // entry.
             cboxRequestType.ItemsSource<CytarixXmlSchemas>("SchemaName", "XML Schema");
-            var selected = cboxRequestType.SelectedItem;
         }
 
         private void cboxRequestType_SelectionChanged(object sender, SelectionChangedEventArgs e)
