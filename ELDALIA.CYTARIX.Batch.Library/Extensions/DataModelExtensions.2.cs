@@ -1,7 +1,7 @@
 using ELDALIA.CYTARIX.Batch.Data.Models;
 using ELDALIA.CYTARIX.Batch.Data.Models.SqliteSchema;
 using ELDALIA.CYTARIX.Batch.Library.FileProcessing;
-using ELDALIA.CYTARIX.Batch.Library.JobsRepoistory;
+using ELDALIA.CYTARIX.Batch.Library.JobsRepository;
 using ELDALIA.CYTARIX.Batch.Sqlite;
 using System;
 using System.Collections.Generic;

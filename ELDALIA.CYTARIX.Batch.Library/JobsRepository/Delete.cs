@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
 
-namespace ELDALIA.CYTARIX.Batch.Library.JobsRepoistory
+namespace ELDALIA.CYTARIX.Batch.Library.JobsRepository
 {
     /// <summary>
     /// Removes a batch job and its child rows in the order exports, export mappings, field

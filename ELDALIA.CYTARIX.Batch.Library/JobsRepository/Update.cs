@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
 
-namespace ELDALIA.CYTARIX.Batch.Library.JobsRepoistory
+namespace ELDALIA.CYTARIX.Batch.Library.JobsRepository
 {
     /// <summary>
     /// Rewrites an existing batch job in place. The Jobs and JobFiles rows are updated, while child

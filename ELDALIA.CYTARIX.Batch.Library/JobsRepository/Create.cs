@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
 
-namespace ELDALIA.CYTARIX.Batch.Library.JobsRepoistory
+namespace ELDALIA.CYTARIX.Batch.Library.JobsRepository
 {
     /// <summary>
     /// Writes a brand new batch job and all of its child rows (file settings, fixed-width columns,
