@@ -2,7 +2,7 @@ using System;
 
 namespace ELDALIA.CYTARIX.Batch.Library.Extensions
 {
-    public static class DataTimeExtensions
+    public static class DateTimeExtensions
     {
         /// <summary>
         /// Builds a timestamp with dots and an underscore so it can be used in file names, as
@@ -11,13 +11,12 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
         public static string WindowsSafe(this DateTime source)
         {
 
-            var formatDate = source;
-            var mMonth = formatDate.Month.ToString().Length > 1 ? formatDate.Month.ToString() : $"0{formatDate.Month.ToString()}";
-            var dDay = formatDate.Day.ToString().Length > 1 ? formatDate.Day.ToString() : $"0{formatDate.Day.ToString()}";
-            var hHour = formatDate.Hour.ToString().Length > 1 ? formatDate.Hour.ToString() : $"0{formatDate.Hour.ToString()}";
-            var mMinute = formatDate.Minute.ToString().Length > 1 ? formatDate.Minute.ToString() : $"0{formatDate.Minute.ToString()}";
-            var sSecond = formatDate.Second.ToString().Length > 1 ? formatDate.Second.ToString() : $"0{formatDate.Second.ToString()}";
-            return $"{mMonth}.{dDay}.{formatDate.Year}_{hHour}.{mMinute}.{sSecond}";
+            var month = source.Month.ToString().Length > 1 ? source.Month.ToString() : $"0{source.Month.ToString()}";
+            var day = source.Day.ToString().Length > 1 ? source.Day.ToString() : $"0{source.Day.ToString()}";
+            var hour = source.Hour.ToString().Length > 1 ? source.Hour.ToString() : $"0{source.Hour.ToString()}";
+            var minute = source.Minute.ToString().Length > 1 ? source.Minute.ToString() : $"0{source.Minute.ToString()}";
+            var second = source.Second.ToString().Length > 1 ? source.Second.ToString() : $"0{source.Second.ToString()}";
+            return $"{month}.{day}.{source.Year}_{hour}.{minute}.{second}";
 
         }
 
