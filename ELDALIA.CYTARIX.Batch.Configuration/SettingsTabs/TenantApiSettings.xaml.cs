@@ -163,7 +163,7 @@ namespace ELDALIA.CYTARIX.Batch.Configuration.SettingsTabs
             if (ValidTenantUrl.IsValid)
             {
                 //Check if TenantUrl is a Valid URI that resolves to a server and not 404
-                if (!new Uri(TenantUrlText).IsValidAsync())
+                if (!new Uri(TenantUrlText).IsValid())
                 {
                     tenantUrlValidate.ErrorMessage = "Tenant Base URL is not well formed.";
                     return new ValidationResult(false, tenantUrlValidate);

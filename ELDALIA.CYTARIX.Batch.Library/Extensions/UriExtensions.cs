@@ -12,7 +12,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
         /// Runs synchronously and only checks that the text is a well-formed absolute URI; nothing
         /// is contacted.
         /// </summary>
-        public static bool IsValidAsync (this Uri source)
+        public static bool IsValid (this Uri source)
         {
             return Uri.IsWellFormedUriString(source.ToString(), UriKind.Absolute);
         }

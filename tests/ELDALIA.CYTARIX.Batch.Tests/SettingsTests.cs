@@ -24,7 +24,7 @@ namespace ELDALIA.CYTARIX.Batch.Tests
             try
             {
                 var url = new Uri(TestEnvironment.CytarixUrl);
-                Assert.True(url.IsValidAsync());
+                Assert.True(url.IsValid());
                 Assert.True(await url.TenantIsReachableAsync());
                 Assert.True(await url.ApiKeyIsValid(new TenantApi { Url = url, Username = TestEnvironment.User, ApiKey = TestEnvironment.ApiKey }));
                 Assert.False(await url.ApiKeyIsValid(new TenantApi { Url = url, Username = TestEnvironment.User, ApiKey = "wrong" }));
