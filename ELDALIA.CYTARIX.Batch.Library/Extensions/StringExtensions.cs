@@ -6,17 +6,17 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
         /// Keeps half of the limit from each end. E.g. 60 chars with limit 50 gives 25 + " ... " +
         /// 25 = 55 chars.
         /// </summary>
-        public static string AbbreviateMiddle (this string source, int maxReturnCharatcers = 50)
+        public static string AbbreviateMiddle (this string source, int maxReturnCharacters = 50)
         {
-            string ret = source;
-            if (source.Length > maxReturnCharatcers)
+            string result = source;
+            if (source.Length > maxReturnCharacters)
             {
-                string f = source.Substring(0, maxReturnCharatcers / 2);
-                string l = source.Substring(source.Length - maxReturnCharatcers / 2, maxReturnCharatcers / 2);
-                ret = f + " ... " + l;
+                string start = source.Substring(0, maxReturnCharacters / 2);
+                string end = source.Substring(source.Length - maxReturnCharacters / 2, maxReturnCharacters / 2);
+                result = start + " ... " + end;
             }
 
-            return ret;
+            return result;
         }
 
         /// <summary>
