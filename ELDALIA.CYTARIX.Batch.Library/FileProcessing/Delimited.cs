@@ -23,21 +23,21 @@ namespace ELDALIA.CYTARIX.Batch.Library.FileProcessing
 
         private DataTable LoadData()
         {
-            DataTable dt = new DataTable();
+            DataTable dataTable = new DataTable();
             // Encoding.Default is the machine's ANSI code page, so non-ASCII text depends on the
             // Windows locale.
             using (TextReader reader = new StreamReader(JobToProcess.FilePathLocation, Encoding.Default))
             {
-                Parser p = new Parser
+                Parser parser = new Parser
                 {
                     FieldSeparator = JobToProcess.GetDelimitorValue(),
-                    UseFirstRowAsColumnHeaders = JobToProcess.HasHeaders == 1 ? true : false
+                    UseFirstRowAsColumnHeaders = JobToProcess.HasHeaders == 1
                 };
-                var dr = p.ParseReader(reader, default(CancellationToken));
+                var dataReader = parser.ParseReader(reader, default(CancellationToken));
                 
-                dt.Load(dr);
+                dataTable.Load(dataReader);
             }
-            return dt;
+            return dataTable;
         }
 
         public int Count() => LoadData().Rows.Count;

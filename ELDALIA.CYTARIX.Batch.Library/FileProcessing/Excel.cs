@@ -28,20 +28,20 @@ namespace ELDALIA.CYTARIX.Batch.Library.FileProcessing
                 //  - OpenXml Excel files (2007 format; *.xlsx)
                 using (var reader = ExcelReaderFactory.CreateReader(stream))
                 {
-                    var db = reader.AsDataSet(new ExcelDataSetConfiguration()
+                    var dataSet = reader.AsDataSet(new ExcelDataSetConfiguration()
                     {
                         ConfigureDataTable = (_) => new ExcelDataTableConfiguration()
                         {
                             // Gets or sets a value indicating whether to use a row from the 
                             // data as column names.
-                            UseHeaderRow = JobToProcess.HasHeaders == 1 ? true : false
+                            UseHeaderRow = JobToProcess.HasHeaders == 1
                         }
                     });
-                    var t = new DataTable();
+                    var table = new DataTable();
                     // Copies the first sheet into a standalone table so it outlives the reader and
                     // stream being disposed; a workbook with no sheets throws here.
-                    t.Load(db.Tables[0].CreateDataReader());
-                    return t;
+                    table.Load(dataSet.Tables[0].CreateDataReader());
+                    return table;
                 }
             }
         }

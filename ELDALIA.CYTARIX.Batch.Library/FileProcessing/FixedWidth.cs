@@ -25,10 +25,10 @@ namespace ELDALIA.CYTARIX.Batch.Library.FileProcessing
             int[] widths = new int[JobToProcess.FixedWidthColumnDefinitions.Count];
             int widthCount = 0;
 
-            foreach (FixedWidthColumnDefinition fw in JobToProcess.FixedWidthColumnDefinitions)
+            foreach (FixedWidthColumnDefinition column in JobToProcess.FixedWidthColumnDefinitions)
             {
-                dataTable.Columns.Add(fw.Name);                
-                widths[widthCount] = fw.Width;
+                dataTable.Columns.Add(column.Name);                
+                widths[widthCount] = column.Width;
                 widthCount++;
             }
 
@@ -37,13 +37,13 @@ namespace ELDALIA.CYTARIX.Batch.Library.FileProcessing
                 parser.TextFieldType = FieldType.FixedWidth;
                 // A last width of zero or less lets the final field run to the end of the line.
                 parser.FieldWidths = widths;
-                bool hasHeaders = JobToProcess.HasHeaders == 1 ? true : false;
+                bool hasHeaders = JobToProcess.HasHeaders == 1;
                 int headerIndex = 0;
                 // Header handling skips the first line read, not a line matched by content; column
                 // names always come from the definitions.
                 while (!parser.EndOfData)
                 {
-                    string[] rows = parser.ReadFields();
+                    string[] fields = parser.ReadFields();
                     
                     if(hasHeaders)
                     {
@@ -53,11 +53,11 @@ namespace ELDALIA.CYTARIX.Batch.Library.FileProcessing
                         {
                             DataRow dr = dataTable.NewRow();
                             int columnCount = 0;
-                            foreach (string row in rows)
+                            foreach (string field in fields)
                             {
                                 // A line yielding more fields than defined columns makes this
                                 // index throw.
-                                dr[columnCount] = row;
+                                dr[columnCount] = field;
                                 columnCount++;
                             }
                             dataTable.Rows.Add(dr);
@@ -67,9 +67,9 @@ namespace ELDALIA.CYTARIX.Batch.Library.FileProcessing
                     {
                         DataRow dr = dataTable.NewRow();
                         int columnCount = 0;
-                        foreach (string row in rows)
+                        foreach (string field in fields)
                         {
-                            dr[columnCount] = row;
+                            dr[columnCount] = field;
                             columnCount++;
                         }
                         dataTable.Rows.Add(dr);
