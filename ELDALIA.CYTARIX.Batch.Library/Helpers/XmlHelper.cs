@@ -25,7 +25,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
         /// Caps concurrent requests in parallel mode; every WaitAsync in ProcessRequestAsync must
         /// be matched by a Release in its finally block.
         /// </summary>
-        private static SemaphoreSlim _threadBins;
+        private static SemaphoreSlim _requestSlots;
         private static ConcurrentBag<ProcessedRecord> _resultCollection;
         private static ConcurrentBag<PlaceHolder> _placeholders;
         private static readonly SemaphoreSlim _oneBatchAtATime = new SemaphoreSlim(1, 1);
@@ -81,18 +81,18 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                     {
                         if (mapping.FromXML == "True")
                         {
-                            var xpath = new CytarixXmlSchemaDefinition().GetItemByID(mapping.XmlSchemaDefinitionID.Value);
+                            var definition = new CytarixXmlSchemaDefinition().GetItemByID(mapping.XmlSchemaDefinitionID.Value);
                             // XPaths containing "~" are plugin keys rather than real XPath
                             // expressions. If no plugin matches, the column stays empty.
-                            if (xpath.XPath.Contains("~"))
+                            if (definition.XPath.Contains("~"))
                             {
-                                var customAction = CustomActionPlugin.GetExportPlugin(xpath);
+                                var customAction = CustomActionPlugin.GetExportPlugin(definition);
                                 if (customAction != null)
-                                    exportRow = customAction.CustomAction(executionDetails.BatchJob, exportRow, xmlDoc, xpath);
+                                    exportRow = customAction.CustomAction(executionDetails.BatchJob, exportRow, xmlDoc, definition);
                             }
                             else
                             {
-                                exportRow[mapping.ColumnName] = xmlDoc.SelectSingleNode(xpath.XPath)?.InnerText;
+                                exportRow[mapping.ColumnName] = xmlDoc.SelectSingleNode(definition.XPath)?.InnerText;
 
                             }
                         }
@@ -164,17 +164,16 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                 return executionDetails;
             }
 
-            var runInOrder = executionDetails.BatchJob.RunInOrder == "True" ? 1 : 0;
+            var runInOrder = executionDetails.BatchJob.RunInOrder == "True";
 
             // These bags must be created before either path runs, because HandleXmlResponse adds
             // to them in both modes.
             _placeholders = new ConcurrentBag<PlaceHolder>();
             _resultCollection = new ConcurrentBag<ProcessedRecord>();
 
-            if (runInOrder == 1) return await ProcessRequestSingleThreadedAsync(cytarixClient, executionDetails);
+            if (runInOrder) return await ProcessRequestSingleThreadedAsync(cytarixClient, executionDetails);
 
-            _threadBins = new SemaphoreSlim(20);
-            _resultCollection = new ConcurrentBag<ProcessedRecord>();
+            _requestSlots = new SemaphoreSlim(20);
 
             var requestTasks = new List<Task>();
             var xmlRequests = executionDetails.XmlRequests;
@@ -203,11 +202,11 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
         private static async Task<ExecutionDetails> ProcessRequestSingleThreadedAsync(CytarixClient cytarixClient, ExecutionDetails executionDetails)
         {
 
-            var maximumConsecutivelRequestFails = AppSettings.MaximumConsecutiveRequestFails;
+            var maximumConsecutiveRequestFails = AppSettings.MaximumConsecutiveRequestFails;
 
             var processedRecords = new List<ProcessedRecord>();
 
-            var resultSet = await Task.Run(async () =>
+            return await Task.Run(async () =>
             {
                 var failureCount = 0;
                 var rowIndex = 1;
@@ -220,10 +219,10 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
 
                     // With a limit of 3, processing stops before the fourth request once three
                     // requests in a row have failed.
-                    if (maximumConsecutivelRequestFails > 0 && failureCount >= maximumConsecutivelRequestFails)
+                    if (maximumConsecutiveRequestFails > 0 && failureCount >= maximumConsecutiveRequestFails)
                     {
                         executionDetails.ProcessedRecords = processedRecords;
-                        executionDetails.Status = new ExecutionStatus { IsComplete = false, Exception = new Exception($"{maximumConsecutivelRequestFails.ToString().Trim()} consecutive requests have failed, processing was stopped") };
+                        executionDetails.Status = new ExecutionStatus { IsComplete = false, Exception = new Exception($"{maximumConsecutiveRequestFails.ToString().Trim()} consecutive requests have failed, processing was stopped") };
                         return executionDetails;
                     }
                     try
@@ -293,15 +292,13 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                 executionDetails.PlaceHolders = _placeholders.ToList();
                 return executionDetails;
             });
-            executionDetails = resultSet;
-            return executionDetails;
         }
 
         public static async Task ProcessRequestAsync(int rowIndex, CytarixClient cytarixClient, string request, ExecutionDetails executionDetails)
         {
             // Waits for a free slot; the finally block below releases it even when cancellation
             // throws.
-            await _threadBins.WaitAsync();
+            await _requestSlots.WaitAsync();
 
             ProcessedRecord record;
 
@@ -354,7 +351,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
 
             finally
             {
-                _threadBins.Release();
+                _requestSlots.Release();
             }
         }
 
@@ -429,11 +426,11 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
         {
             var completedRequests = new List<string>();
             DataTable data = null;
-            var extractTimer = 1;
+            var attempt = 1;
             executionDetails.ProgressUpdater?.Invoke("Loading Data From Source File");
             // Allows up to six attempts with 500 ms pauses, which is five sleeps or about 2.5 s in
             // all, before it gives up.
-            while (extractTimer <= 6)
+            while (attempt <= 6)
             {
                 try
                 {
@@ -443,8 +440,8 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                 catch (System.IO.IOException ioEx)
                 {
                     System.Threading.Thread.Sleep(500);
-                    extractTimer++;
-                    if (extractTimer > 6)
+                    attempt++;
+                    if (attempt > 6)
                     {
                         throw new System.IO.IOException("The source file could not be accessed after three seconds.", ioEx);
                     }
@@ -479,14 +476,14 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                             }
                             else
                             {
-                                var nodeExist = makeXPath(xmlDoc, definition.XPath);
+                                var targetNode = makeXPath(xmlDoc, definition.XPath);
                                 if (node.IsFileImportData.ToUpper() == "TRUE")
                                 {
                                     if (col.ColumnName == node.Value)
-                                        nodeExist.InnerText = row[col.ColumnName].ToString();
+                                        targetNode.InnerText = row[col.ColumnName].ToString();
                                 }
                                 else
-                                    nodeExist.InnerText = node.Value;
+                                    targetNode.InnerText = node.Value;
                             }
                         }
                     }
@@ -511,8 +508,8 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
             }
             else if (executionDetails.BatchJob.FileDelimitorID == new JobFileTypeDelimitors().GetFixedWidthDelimitor().ID)
             {
-                var fwImporter = new FixedWidth(executionDetails.BatchJob);
-                data = fwImporter.GetData();
+                var fixedWidthImporter = new FixedWidth(executionDetails.BatchJob);
+                data = fixedWidthImporter.GetData();
             }
             else
             {
