@@ -31,10 +31,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.CYTARIX
             {
                 var query = $"SELECT * FROM CytarixXmlSchemaDefinition WHERE SchemaID = '1'";
 
-                var result = db.ExecuteQuery<CytarixXmlSchemaDefinition>(query);
-
-
-                return result;
+                return db.ExecuteQuery<CytarixXmlSchemaDefinition>(query);
             }
         }
     }

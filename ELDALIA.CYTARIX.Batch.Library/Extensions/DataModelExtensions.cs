@@ -222,8 +222,8 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
                 }
 
                 List<MappedXmlNodes> mappedNodesWithValues = null;
-                string sqljoinedMappting = string.Format("SELECT * FROM JobMappings WHERE JobID={0}", JobID);
-                mappedNodesWithValues = db.ExecuteQuery<MappedXmlNodes>(sqljoinedMappting);
+                string sqlMappings = string.Format("SELECT * FROM JobMappings WHERE JobID={0}", JobID);
+                mappedNodesWithValues = db.ExecuteQuery<MappedXmlNodes>(sqlMappings);
 
                 // Only the first export row for the job is used. The next line reads its ID, so a
                 // job is expected to have an export row.
@@ -269,8 +269,8 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
             }
             else if (source.FileDelimitorID == new JobFileTypeDelimitors().GetFixedWidthDelimitor().ID)
             {
-                FixedWidth fw = new FixedWidth(source);
-                return fw.Count();
+                FixedWidth fixedWidth = new FixedWidth(source);
+                return fixedWidth.Count();
             }
             else
             {
@@ -325,7 +325,6 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
 
         public static List<CytarixXmlSchemaDefinition> GetNodeDefinitions(this BatchJob job)
         {
-            List<CytarixXmlSchemaDefinition> nodeDefinitions = new List<CytarixXmlSchemaDefinition>();
             // The schema comes from the first mapping's SchemaID, so the job needs at least one
             // mapped node.
             return new CytarixXmlSchemaDefinition().GetList<CytarixXmlSchemaDefinition>().Where(n => n.SchemaID == job.MappedNodesWithValue[0].SchemaID).ToList();
@@ -347,7 +346,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
                     delimitor = '|';
                     break;
                 case "TAB":
-                    delimitor = char.Parse("\t");
+                    delimitor = '\t';
                     break;
                 case "OTHER":
                     // char.Parse needs exactly one character, so OtherDelimitor must be a single

@@ -73,7 +73,6 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
             using (Database db = new Database(AppSettings.SqliteDBPath))
             {
                 string sql = String.Format("SELECT * FROM {0} Where {1} = '{2}'", new T().GetType().Name, ColumnName<T>(FK), ID);
-                db.ExecuteQuery<T>(sql);
 
                 var query = db.ExecuteQuery<T>(sql).OrderBy(orderBy).GroupBy(groupBy);
 
@@ -129,12 +128,12 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
                 {
                     GroupedResult<XmlNodeDefinition> newResult = new GroupedResult<XmlNodeDefinition>();
                     newResult.GroupName = record.GroupName;
-                    List<XmlNodeDefinition> tmpList = new List<XmlNodeDefinition>();
+                    List<XmlNodeDefinition> nodes = new List<XmlNodeDefinition>();
                     // Each listed property must exist on T and be non-null, and ID and SchemaID
                     // must parse as ints, or this throws.
                     foreach (T item in record.Items)
                     {
-                        tmpList.Add(new XmlNodeDefinition
+                        nodes.Add(new XmlNodeDefinition
                         {
                             DataType = item.GetType().GetProperty("DataType").GetValue(item, null).ToString(),
                             Description = item.GetType().GetProperty("Description").GetValue(item, null).ToString(),
@@ -149,7 +148,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Extensions
                             ImportColumnNames = importDataColumns
                         });
                     }
-                    newResult.Items = tmpList;
+                    newResult.Items = nodes;
                     itemListToReturn.Add(newResult);
                 }
 

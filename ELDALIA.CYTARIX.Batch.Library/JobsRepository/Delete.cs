@@ -31,7 +31,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.JobsRepository
                     // The export ID is read before the JobExports row is deleted, because the
                     // mapping delete needs it once the row is gone. FirstOrDefault returns null
                     // when no export row exists for the job, and reading .ID then throws.
-                    int jobid = new JobExports().GetList().Where(x => x.JobID == existingJobID).FirstOrDefault().ID;
+                    int exportID = new JobExports().GetList().Where(x => x.JobID == existingJobID).FirstOrDefault().ID;
                     string sqlDeleteExport = "DELETE FROM JobExports WHERE JobID = @JobID";
                     List<SQLiteParameter> sqlDeleteExportParams = new List<SQLiteParameter>
                     {
@@ -42,7 +42,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.JobsRepository
                     string sqlDeleteExportMappings = "DELETE FROM JobExportMappings WHERE JobExportID = @JobExportID";
                     List<SQLiteParameter> sqlDeleteExportMappingsParams = new List<SQLiteParameter>
                     {
-                        new SQLiteParameter() { DbType=System.Data.DbType.Int32, ParameterName="@JobExportID", Value=jobid }
+                        new SQLiteParameter() { DbType=System.Data.DbType.Int32, ParameterName="@JobExportID", Value=exportID }
                     };
                     sqliteConnection.ExecuteNonQuery(sqlDeleteExportMappings, sqlDeleteExportMappingsParams);
                 }

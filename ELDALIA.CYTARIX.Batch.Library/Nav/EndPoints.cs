@@ -16,8 +16,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Nav
         {
             // Plain concatenation, so URL must end with a slash or the path joins onto the host or
             // last segment.
-            var result = tenantApi.URL + "Logistics%20Server/XmlService.aspx?apiKey=" + tenantApi.ApiKey;
-            return result;
+            return tenantApi.URL + "Logistics%20Server/XmlService.aspx?apiKey=" + tenantApi.ApiKey;
         }
 
         public static string GetApiEndPoint(TenantApi tenantApi, string apiToCall, int? recordID = null)
