@@ -139,14 +139,14 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                 var totalProcessed = 0;
                 var totalSuccessful = 0;
                 var totalFailed = 0;
-                var places = 0;
+                var placeHolders = 0;
 
                 if (executionDetails.ProcessedRecords != null)
                 {
                     totalProcessed = executionDetails.ProcessedRecords.Count;
                     totalSuccessful = executionDetails.ProcessedRecords.Where(x => x.ProcessedSuccessfully).Count();
                     totalFailed = executionDetails.ProcessedRecords.Where(x => !x.ProcessedSuccessfully).Count();
-                    places = executionDetails.ProcessedRecords.Where(x => x.PlaceHolderRequested).Count();
+                    placeHolders = executionDetails.ProcessedRecords.Where(x => x.PlaceHolderRequested).Count();
                 }
 
                 // Status is "Failed" when no records were processed or the run was stopped; a run
@@ -163,7 +163,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Helpers
                 sb.AppendLine($"<span style='font-weight:bold;'>Total Records (Successful/Failed):</span> {totalProcessed}<br/>");
                 sb.AppendLine($"<span style='font-weight:bold;'>Successful Records:</span> {totalSuccessful}<br/>");
                 sb.AppendLine($"<span style='font-weight:bold;'>Failed Records:</span> {totalFailed}<br/>");
-                sb.AppendLine($"<span style='font-weight:bold;'>Total PlaceHolders Requested:</span> {places}<br/>");
+                sb.AppendLine($"<span style='font-weight:bold;'>Total PlaceHolders Requested:</span> {placeHolders}<br/>");
                 mail.Body = sb.ToString();
 
                 //Email Port

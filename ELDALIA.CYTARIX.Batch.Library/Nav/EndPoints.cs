@@ -9,8 +9,7 @@ namespace ELDALIA.CYTARIX.Batch.Library.Nav
 
         public static string GetXmlServiceEndPoint(TenantApi tenantApi)
         {
-            var result = new Uri(tenantApi.Url, $"Logistics%20Server/XmlService.aspx?apiKey={tenantApi.ApiKey}");
-            return result.ToString();
+            return new Uri(tenantApi.Url, $"Logistics%20Server/XmlService.aspx?apiKey={tenantApi.ApiKey}").ToString();
         }
         public static string GetXmlServiceEndPoint(CytarixApiSettings tenantApi)
         {
@@ -24,17 +23,15 @@ namespace ELDALIA.CYTARIX.Batch.Library.Nav
             var pageOnly = $"Logistics%20Server/{apiToCall}?apiKey={tenantApi.ApiKey}";
             // Built in both branches; with a record the OData form is used, e.g.
             // Orders(42)?apiKey=....
-            var ODataProtocol = $"Logistics%20Server/{apiToCall}({recordID})?apiKey={tenantApi.ApiKey}";
+            var oDataProtocol = $"Logistics%20Server/{apiToCall}({recordID})?apiKey={tenantApi.ApiKey}";
 
             if (recordID == null)
             {
-                var result = new Uri(tenantApi.Url, pageOnly);
-                return result.ToString();
+                return new Uri(tenantApi.Url, pageOnly).ToString();
             }
             else
             {
-                var result = new Uri(tenantApi.Url, ODataProtocol);
-                return result.ToString();
+                return new Uri(tenantApi.Url, oDataProtocol).ToString();
             }
         }
     }
