@@ -1,6 +1,6 @@
 -- A demo job, written the way the configuration app saves it. Load it into the service's
 -- database (created on the service's first start) with:
---   sqlite3 009_ELDALIACYTARIXBatchWindowService/bin/Debug/Sqlite/CytarixBatchDB.sqlite < example/demo-job.sql
+--   sqlite3 ELDALIA.CYTARIX.Batch.WindowService/bin/Debug/Sqlite/CytarixBatchDB.sqlite < example/demo-job.sql
 -- Tenant API tab: the CYTARIX stand-in on this machine (the URL ends with a slash).
 INSERT INTO CytarixApiSettings (ID,URL,Username,ApiKey) VALUES (1,'http://localhost:8081/','batchuser','key-123');
 -- SMTP tab: the SMTP server started from tests/smtp.
