@@ -26,8 +26,7 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
             });
 
             // Turns the exit code enum into its integer value so the host process reports it.
-            var exitCodeValue = (int)Convert.ChangeType(exitCode, exitCode.GetTypeCode());
-            Environment.ExitCode = exitCodeValue;
+            Environment.ExitCode = (int)exitCode;
         }
     }
 }

@@ -20,18 +20,18 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
             try
             {
                 var files = JobExecution.GetAllJobFiles();
-                var po = new ParallelOptions();
+                var parallelOptions = new ParallelOptions();
                 // These options only carry the cancellation token into the jobs; the parallelism
                 // limit is not used in this file.
-                po.MaxDegreeOfParallelism = 20;
-                po.CancellationToken = _cts.Token;
+                parallelOptions.MaxDegreeOfParallelism = 20;
+                parallelOptions.CancellationToken = _cts.Token;
 
                 var details = new List<JobStatusDetails>();
                 foreach (var item in files)
                 {
                     // Every job is registered as not running before any watcher starts, because
                     // JobStatus looks jobs up by ID.
-                    details.Add(new JobStatusDetails() { JobID = Convert.ToInt32(item.JobID), JobRunning = false });
+                    details.Add(new JobStatusDetails() { JobID = item.JobID, JobRunning = false });
                 }
                 jobStatus.JobStatusDetails = details;
 
@@ -39,12 +39,12 @@ namespace ELDALIA.CYTARIX.Batch.WindowService
                 {
                     // One watcher per job, filtered to the job's file name in its directory.
                     var watcher = new FileSystemWatcher(Path.GetDirectoryName(detail.FilePath), detail.FileName);
-                    var j = new JobExecution();
-                    j.JobID = Convert.ToInt32(detail.JobID);
-                    j.Status = jobStatus;
+                    var jobExecution = new JobExecution();
+                    jobExecution.JobID = detail.JobID;
+                    jobExecution.Status = jobStatus;
                     // Each event starts a fire-and-forget run; the shared token lets Stop signal
                     // cancellation.
-                    watcher.Created += (s, e) => { j.JobFileCreatedAsync(e.FullPath, po.CancellationToken); };
+                    watcher.Created += (s, e) => { jobExecution.JobFileCreatedAsync(e.FullPath, parallelOptions.CancellationToken); };
                     watcher.EnableRaisingEvents = true;
                     watchers.Add(watcher);
                     Logger.Debug("File watch set on " + detail.FilePath + ".");
