@@ -208,18 +208,8 @@ namespace ELDALIA.CYTARIX.Batch.Sqlite
                                     var columnName = reader.GetName(i);
                                     if (prop.Name == columnName)
                                     {
-                                        var value = reader[prop.Name].ToString();
-
-                                        // Check if property is Nullable int
-                                        if (prop.PropertyType == typeof(int?))       
-                                        {
-                                            // Convert Int Nullable Values
-                                            prop.SetValue(item, value == "" ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(prop.PropertyType)), null);
-                                        }
-                                        else
-                                        {
-                                            prop.SetValue(item, ConvertColumnText(value, prop.PropertyType), null);
-                                        }
+                                        // A nullable int such as XmlSchemaDefinitionID reads a NULL column as null.
+                                        prop.SetValue(item, ConvertColumnText(reader[prop.Name].ToString(), prop.PropertyType), null);
                                     }
                                 }
                             }
